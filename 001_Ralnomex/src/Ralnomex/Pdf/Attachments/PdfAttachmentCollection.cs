@@ -1,0 +1,105 @@
+using System;
+
+namespace Ralnomex.Pdf.Attachments
+{
+    /// <summary>
+    /// All attachments are read into memory on construction; later changes go through this
+    /// collection so Items keeps the native order.
+    /// </summary>
+    public class PdfAttachmentCollection : ReadOnlyList<PdfAttachment>
+    {
+        public PdfAttachmentCollection(PdfDocument document)
+        {
+            _document = document;
+            Load();
+        }
+
+        private void Load()
+        {
+            var attachmentsCount = Pdfium.FPDFDocGetAttachmentCount(_document.Handle);
+            for (var i = 0; i < attachmentsCount; i++)
+            {
+                var fpdfAttachment = Pdfium.FPDFDocGetAttachment(_document.Handle, i);
+                // Entries the engine cannot open are skipped, so Items may hold fewer entries than
+                // the native count.
+                if (fpdfAttachment == null)
+                {
+                    continue;
+                }
+
+                var fileName = Pdfium.FPDFAttachmentGetName(fpdfAttachment);
+                var content = new byte[0];
+                // Only attachments whose content could be read are listed.
+                if (Pdfium.FPDFAttachmentGetFile(fpdfAttachment, ref content))
+                {
+                    Items.Add(new PdfAttachment(fileName, content));
+                }
+            }
+        }
+
+        public void AddPdfAttachment(PdfAttachment pdfAttachment)
+        {
+            var fpdfAttachment = Pdfium.FPDFDocAddAttachment(_document.Handle, pdfAttachment.Name);
+            // The attachment is listed only when both creation and writing the content succeed;
+            // otherwise the call returns without error.
+            if(fpdfAttachment != null 
+               && Pdfium.FPDFAttachmentSetFile(fpdfAttachment, _document.Handle, pdfAttachment.Content))
+            {
+                Items.Add(pdfAttachment);
+            }
+        }
+
+        public void DeletePdfAttachment(PdfAttachment pdfAttachment)
+        {
+            if(pdfAttachment == null)
+                throw new ArgumentNullException(nameof(pdfAttachment));
+
+            var index = Items.IndexOf(pdfAttachment);
+            // The item index is passed to the engine, which is only right while no native entries
+            // were skipped on load.
+            if (index < 0 || index >= Items.Count)
+                throw new ArgumentException("Not an attachment of this collection");
+
+            // The managed entry is removed only if the native delete succeeded, keeping both lists
+            // in step.
+            if (Pdfium.FPDFDocDeleteAttachment(_document.Handle, index))
+                Items.RemoveAt(index);
+        }
+
+        public void DeletePdfAttachment(int index)
+        {
+            if(index < 0 || index >= Items.Count)
+                throw new ArgumentOutOfRangeException(nameof(index));
+
+            if(Pdfium.FPDFDocDeleteAttachment(_document.Handle, index))
+                Items.RemoveAt(index);
+        }
+
+        private void Unload()
+        {
+            Items.Clear();
+        }
+
+        #region Dispose
+        private bool _disposed;
+        private readonly PdfDocument _document;
+
+        public bool IsDisposed => _disposed;
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!_disposed)
+            {
+                if (disposing)
+                    Unload();
+                _disposed = true;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+namespace Ralnomex.Pdf.View
+{
+    public enum AnnotationMode
+    {
+        Disabled,
+        Text,
+        Audio,
+        Pen,
+        Marker,
+        Erase
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralnomex.Pdf.View
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class Enums
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ralnomex.Pdf.View
+{
+    public interface IZoomFactor
+    {
+        float ZoomFactor { get; set; }
+    }
+}
