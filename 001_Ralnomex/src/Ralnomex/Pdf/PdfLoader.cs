@@ -13,7 +13,7 @@ public class PdfLoader : IDisposable
 {
     private readonly uint _fileLength;
     private readonly byte[]? _userData;
-    private readonly Delegates.Func_int___IntPtr_uint_bytePtr_uint? _getBlock;
+    private readonly PDFiumCore.Delegates.Func_int___IntPtr_uint_bytePtr_uint? _getBlock;
     private readonly bool _leaveOpen;
     private Stream? _stream;
     /// <summary>

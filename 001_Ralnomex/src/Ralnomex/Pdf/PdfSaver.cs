@@ -13,7 +13,7 @@ internal class PdfSaver : IDisposable
     /// <summary>
     /// Held in a readonly field so the delegate stays alive while the native save calls it.
     /// </summary>
-    private readonly Delegates.Func_int___IntPtr___IntPtr_uint _writeBlock;
+    private readonly PDFiumCore.Delegates.Func_int___IntPtr___IntPtr_uint _writeBlock;
     private readonly SaveFlags _flags;
     private readonly int _version;
     private Stream? _stream;

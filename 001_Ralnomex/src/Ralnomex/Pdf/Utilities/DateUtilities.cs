@@ -12,7 +12,7 @@ namespace Ralnomex.Pdf.Utilities
     /// Null or empty gives null. Strings without the "D:" prefix go to DateTimeOffset.Parse with
     /// the invariant culture, which throws on bad input.
     /// </summary>
-    public static DateTimeOffset? ConvertStringToDateTime(string str)
+    public static DateTimeOffset? ConvertStringToDateTime(this string str)
     {
       if (string.IsNullOrEmpty(str))
       {
@@ -87,7 +87,7 @@ namespace Ralnomex.Pdf.Utilities
       return dt;
     }
 
-    public static string ConvertDateTimeToString(DateTimeOffset? dateTime)
+    public static string ConvertDateTimeToString(this DateTimeOffset? dateTime)
     {
       // Writes "D:" then the digits and an offset such as "+05:30", which uses a colon rather than
       // an apostrophe.
