@@ -388,11 +388,8 @@ public class PdfPage : IDisposable
 
         _handle = Pdfium.FPDF_LoadPage(Document.Handle, _pageIndex);
         _disposed = false;
-        OnLoaded();
-
-        // Captured after Loaded has fired, so Loaded handlers still see the value from the
-        // previous load.
         OriginalRotation = Pdfium.FPDFPageGetRotation(_handle);
+        OnLoaded();
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Ralnomex.Pdf.Attachments
 {
@@ -45,7 +46,10 @@ namespace Ralnomex.Pdf.Attachments
             if(fpdfAttachment != null 
                && Pdfium.FPDFAttachmentSetFile(fpdfAttachment, _document.Handle, pdfAttachment.Content))
             {
-                Items.Add(pdfAttachment);
+                // The engine keeps the files sorted by name, so the new one is listed where the
+                // engine put it.
+                var count = Pdfium.FPDFDocGetAttachmentCount(_document.Handle);
+                Items.Insert(Enumerable.Range(0, count).First(i => Pdfium.FPDFAttachmentGetName(Pdfium.FPDFDocGetAttachment(_document.Handle, i)) == pdfAttachment.Name), pdfAttachment);
             }
         }
 

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Text;
+using Ralnomex.Pdf;
+using Ralnomex.Pdf.Attachments;
+using Xunit;
+
+namespace Ralnomex.Tests
+{
+    public class PdfAttachmentTests
+    {
+        [Fact]
+        public void Attachments_ListAddAndDelete_AreKept()
+        {
+            using var document = PdfDocument.Load(TestFiles.Sample);
+            var attachments = document.Attachments;
+            var readme = Assert.Single(attachments);
+            Assert.Equal("readme.txt", readme.Name);
+            Assert.Equal("Read me first.", Encoding.ASCII.GetString(readme.Content));
+
+            attachments.AddPdfAttachment(new PdfAttachment("data.bin", new byte[] { 9, 8, 7 }));
+            attachments.DeletePdfAttachment(readme);
+            Assert.Throws<ArgumentException>(() => attachments.DeletePdfAttachment(readme));
+            Assert.Throws<ArgumentOutOfRangeException>(() => attachments.DeletePdfAttachment(3));
+
+            using var saved = new MemoryStream();
+            document.Save(saved, SaveFlags.NoIncremental);
+            using var reopened = PdfDocument.Load(saved.ToArray());
+            var data = Assert.Single(reopened.Attachments);
+            Assert.Equal("data.bin", data.Name);
+            Assert.Equal(new byte[] { 9, 8, 7 }, data.Content);
+        }
+    }
+}
