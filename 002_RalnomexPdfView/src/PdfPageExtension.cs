@@ -16,7 +16,7 @@ namespace Ralnomex.Pdf.View
           cancellationToken?.ThrowIfCancellationRequested();
 
           // The bitmap writes straight into the QImage buffer, with a stride of 4 bytes per pixel.
-          using (var bitmap = new PdfBitmap(width, height, BitmapFormats.FormatBgrAlpha, image.ScanLine(0), width * 4))
+          using (var bitmap = new PdfBitmap(width, height, BitmapFormats.BGRA, image.ScanLine(0), width * 4))
           {
               // White, fully opaque background, so transparent page areas do not show through.
               bitmap.FillRect(0, 0, width, height, uint.MaxValue);

@@ -356,7 +356,7 @@ namespace Ralnomex.Pdf.View
 
           var image = new QImage(width, height, QImage.Format.FormatARGB32);
 
-          using (var bitmap = new PdfBitmap(width, height, BitmapFormats.FormatBgrAlpha, image.ScanLine(0), width * 4))
+          using (var bitmap = new PdfBitmap(width, height, BitmapFormats.BGRA, image.ScanLine(0), width * 4))
           {
               if (!bitmap.IsValid)
               {
@@ -388,14 +388,14 @@ namespace Ralnomex.Pdf.View
           Update();
       }
 
-      internal bool InText(float x, float y, float xTolerance, float yTolerance)
+      internal bool InText(float x, float y, float xTolerance = 5, float yTolerance = 5)
       {
           var point = DeviceToPage(x, y);
           var charIndex = PdfPage.Text.GetCharIndexAtPos(point.X, point.Y, xTolerance, yTolerance);
           return charIndex >= 0;
       }
 
-      internal bool SelectTextStart(float x, float y, float xTolerance, float yTolerance)
+      internal bool SelectTextStart(float x, float y, float xTolerance = 5, float yTolerance = 5)
       {
           var point = DeviceToPage(x, y);
           var charIndex = PdfPage.Text.GetCharIndexAtPos(point.X, point.Y, xTolerance, yTolerance);
@@ -411,7 +411,7 @@ namespace Ralnomex.Pdf.View
           return true;
       }
 
-      internal void SelectTextContinue(float x, float y, float xTolerance, float yTolerance)
+      internal void SelectTextContinue(float x, float y, float xTolerance = 5, float yTolerance = 5)
       {
           var point = DeviceToPage(x, y);
           var charIndex = PdfPage.Text.GetCharIndexAtPos(point.X, point.Y, xTolerance, yTolerance);

@@ -198,7 +198,7 @@ namespace Ralnomex.Pdf.View
 						return new AudioAnnotationRecordFormViewModel(audioAnnotationViewModel);
 					return new AudioAnnotationPlaybackFormViewModel(audioAnnotationViewModel);
 			}
-			return new AnnotationFormViewModel(annotationViewModel);
+			return new AnnotationFormViewModel(annotationViewModel, "Annotation");
 		}
 
 		private void ShowForm(AnnotationDrawObject annotationDrawObject, PdfPageViewModel page, float x, float y)
@@ -1815,7 +1815,7 @@ namespace Ralnomex.Pdf.View
 			var guid = Guid.NewGuid();
 			_imageProviderFull = String.Format("pdfFull_{0}", guid);
 			_imageProviderThumb = String.Format("pdfThumb_{0}", guid);
-			Qml.AddImageProvider(_imageProviderFull, new PdfImageProvider(this));
+			Qml.AddImageProvider(_imageProviderFull, new PdfImageProvider(this, false));
 			Qml.AddImageProvider(_imageProviderThumb, new PdfImageProvider(this, true));
 
 			int n = 0;
