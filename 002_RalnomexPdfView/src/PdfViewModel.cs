@@ -483,12 +483,13 @@ namespace Ralnomex.Pdf.View
 								continue;
 							var fileName = TemporaryWavFileName();
 							File.WriteAllBytes(fileName, bytes);
+							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, ((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Left, ((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Top, out var iconX, out var iconY);
 							newAnnotaton = new PdfAudioAnnotationViewModel(
 								fileName,
 								"S",
 								"Arial",
-								((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Left,
-								((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Top,
+								iconX,
+								iconY,
 								author,
 								pageViewModel.Number,
 								createDate,

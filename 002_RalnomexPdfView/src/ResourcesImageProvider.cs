@@ -22,7 +22,7 @@ namespace Ralnomex.Pdf.View
         {
             using var stream = _assembly.GetManifestResourceStream(id);
             if (stream == null)
-                return QImage.FromData(new byte[0]);
+                return new QImage(0, 0, QImage.Format.FormatARGB32);
 
             using var memory = new MemoryStream();
             stream.CopyTo(memory);

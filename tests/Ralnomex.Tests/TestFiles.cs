@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using Xunit;
+
+// The tests share the engine, its lock switch and the viewer's static settings.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Ralnomex.Tests
 {

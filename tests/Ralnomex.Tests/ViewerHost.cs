@@ -13,19 +13,20 @@ namespace Ralnomex.Tests
     /// </summary>
     internal sealed class ViewerHost : IDisposable
     {
-        public const float Width = 800, Height = 600, Padding = 10, ThumbWidth = 150, ThumbMargin = 20;
+        public const float Width = 800, Height = 600, Padding = 10, ThumbMargin = 20;
 
         private readonly IDisposable _scrollRequested;
 
         public PdfViewModel ViewModel { get; }
         public DrawCanvasComponent Canvas { get; }
+        public float ThumbWidth { get; set; } = 150;
         public float X { get; private set; }
         public float Y { get; private set; }
 
-        public ViewerHost(string file = null, string author = "Tester")
+        public ViewerHost(string file = null, string author = "Tester", string documentId = null)
         {
             PdfViewModel.Register();
-            ViewModel = new PdfViewModel(null, true) { Author = author };
+            ViewModel = new PdfViewModel(documentId, true) { Author = author };
             Canvas = new DrawCanvasComponent { Width = Width, Height = Height };
             ViewModel.SetDrawCanvas(Canvas.GetId());
             _scrollRequested = ViewModel.AttachSignal("scrollRequested", args =>
@@ -38,18 +39,42 @@ namespace Ralnomex.Tests
             });
             ViewModel.Load(File.OpenRead(file ?? TestFiles.Sample));
             UpdateInfo();
+            ViewModel.RenderPages();
         }
 
+        /// <summary>
+        /// Scrolls, then asks for the sharp overlay as a view does when the movement ends.
+        /// </summary>
         public void ScrollTo(float x, float y)
         {
             X = x;
             Y = y;
             UpdateInfo();
+            ViewModel.RenderPages();
         }
 
         public void UpdateInfo()
         {
             ViewModel.UpdateInfo(X, Y, Width, Height, Padding, ThumbWidth, ThumbMargin, ThumbMargin, 0);
+        }
+
+        /// <summary>
+        /// The content point over a page point, as a pointer event reaches the view model.
+        /// </summary>
+        public static (float X, float Y) ContentPoint(PdfPageViewModel page, float pageX, float pageY)
+        {
+            var rect = page.Current.DisplayRectangle;
+            var zoom = rect.Width / page.PageWidth;
+            return (rect.X + pageX * zoom, rect.Y + (page.PageHeight - pageY) * zoom);
+        }
+
+        /// <summary>
+        /// The viewport point over a page point, as a pointer event reaches the canvas.
+        /// </summary>
+        public (float X, float Y) ViewportPoint(PdfPageViewModel page, float pageX, float pageY)
+        {
+            var (x, y) = ContentPoint(page, pageX, pageY);
+            return (x - X, y - Y);
         }
 
         /// <summary>

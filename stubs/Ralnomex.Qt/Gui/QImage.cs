@@ -18,9 +18,13 @@ namespace Ralnomex.Qt.Gui
 
         internal SKBitmap Bitmap { get; private set; }
 
+        /// <summary>
+        /// Unlike Qt, which leaves a new image's pixels as they come, the image starts transparent.
+        /// </summary>
         public QImage(int width, int height, Format format)
         {
             Bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Bgra8888, SKAlphaType.Premul));
+            Bitmap.Erase(SKColors.Transparent);
         }
 
         public QImage(string fileName)

@@ -1,0 +1,93 @@
+using System.IO;
+using System.Linq;
+using Ralnomex.Pdf.View;
+using Ralnomex.Qt.Gui;
+using Xunit;
+
+namespace Ralnomex.Tests
+{
+    public class PdfViewImageTests
+    {
+        private static byte[] Pixel(QImage image, int x, int y)
+        {
+            var bytes = new byte[4];
+            System.Runtime.InteropServices.Marshal.Copy(image.ScanLine(y) + x * 4, bytes, 0, 4);
+            return bytes;
+        }
+
+        [Fact]
+        public void Thumbnails_AreCachedReusedRebuiltAndDeleted()
+        {
+            var folder = TestFiles.TempFile("");
+            PdfViewModel.ThumbnailFolder = folder;
+            try
+            {
+                string cached;
+                using (var host = new ViewerHost(documentId: "doc/1"))
+                {
+                    host.ViewModel.SwitchThumbnailMode(true);
+                    var thumbnail = ViewerHost.Image(host.ViewModel.Pages[0].Thumb);
+                    cached = Path.Combine(folder, "doc_1", "1");
+                    Assert.True(File.Exists(cached));
+                    Assert.Equal(thumbnail.Width, new QImage(cached).Width);
+                }
+
+                // A cache of the right size is served as it is: a black one comes back black.
+                var size = new QImage(cached);
+                var black = new QImage(size.Width, size.Height, QImage.Format.FormatARGB32);
+                black.Save(cached, "jpg", 75);
+                using (var host = new ViewerHost(documentId: "doc/1"))
+                {
+                    host.ViewModel.SwitchThumbnailMode(true);
+                    Assert.True(Pixel(ViewerHost.Image(host.ViewModel.Pages[0].Thumb), 5, 5)[0] < 50);
+
+                    // A new thumbnail width makes it stale, so it is rendered again.
+                    host.ViewModel.Pages[0].ClearImage();
+                    host.ThumbWidth = 100;
+                    host.UpdateInfo();
+                    var rebuilt = ViewerHost.Image(host.ViewModel.Pages[0].Thumb);
+                    Assert.True(Pixel(rebuilt, 5, 5)[0] > 200);
+                    Assert.Equal(rebuilt.Width, new QImage(cached).Width);
+                }
+
+                PdfViewModel.DeleteThumbnail("doc/1", 1);
+                Assert.False(File.Exists(cached));
+                PdfViewModel.DeleteThumbnail("doc/1");
+                Assert.False(Directory.Exists(Path.Combine(folder, "doc_1")));
+            }
+            finally
+            {
+                PdfViewModel.ThumbnailFolder = null;
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void RenderPages_OverlaysTheVisiblePartSharply()
+        {
+            using var host = new ViewerHost();
+            var page = host.ViewModel.Pages[0];
+            var overlay = page.DrawZone.DrawObjects.OfType<RenderImageDrawObject>().Single();
+            Assert.Same(overlay, page.DrawZone.DrawObjects[0]);
+            Assert.Equal(page.PageWidth, overlay.Bounds.Width, 1);
+
+            host.ScrollTo(0, host.ViewModel.ContentHeight - ViewerHost.Height);
+            var second = host.ViewModel.Pages[1].DrawZone.DrawObjects.OfType<RenderImageDrawObject>().Single();
+            Assert.True(second.Bounds.Height < host.ViewModel.Pages[1].PageHeight);
+        }
+
+        [Fact]
+        public void RenderPage_WithAnnotations_DrawsTheirMarks()
+        {
+            using var host = new ViewerHost();
+            var page = host.ViewModel.Pages[0];
+            using var plain = host.ViewModel.RenderPage(page, false, 1);
+            using var marked = host.ViewModel.RenderPage(page, false, 1, withAnnotations: true);
+            // The text note's round mark is centred on page (310, 710), image (310, 82).
+            Assert.Equal(new byte[] { 255, 255, 255, 255 }, Pixel(plain, 290, 82));
+            var mark = Pixel(marked, 290, 82);
+            Assert.True(mark[0] > mark[2], string.Join(",", mark));
+        }
+    }
+}
