@@ -6,8 +6,8 @@ namespace Ralnomex.Pdf.View
   public static class PdfPageExtension
   {
       /// <summary>
-      /// Renders a whole page into a new ARGB32 image; the rotate and flags arguments are not
-      /// passed on, so the render is always unrotated with no flags.
+      /// Renders the page into a new ARGB32 image of width by height, placed at x, y with the
+      /// given rotation and flags.
       /// </summary>
       public static QImage RenderToImage(this PdfPage page, int x, int y, int width, int height, PageRotate rotate, RenderFlags flags, CancellationToken? cancellationToken = null)
       {
@@ -23,7 +23,7 @@ namespace Ralnomex.Pdf.View
 
               cancellationToken?.ThrowIfCancellationRequested();
 
-              page.Render(bitmap, 0, 0, width, height, PageRotate.Normal, RenderFlags.None);
+              page.Render(bitmap, x, y, width, height, rotate, flags);
 
               cancellationToken?.ThrowIfCancellationRequested();
           }

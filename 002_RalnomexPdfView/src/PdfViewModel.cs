@@ -1462,12 +1462,12 @@ namespace Ralnomex.Pdf.View
 		}
 
 		/// <summary>
-		/// The unused parameters are kept, and the vertical centring uses _height even for x, so
-		/// horizontal focus is offset by half the viewport height.
+		/// The scroll offset that centres the target fraction of the page in a screen of the given
+		/// size.
 		/// </summary>
 		private float GetFocusPoint(float target, float pagePos, float pageSize, float screenSize)
 		{
-			return pagePos + pageSize * target - _height / 2;
+			return pagePos + pageSize * target - screenSize / 2;
 		}
 
 		/// <summary>

@@ -78,6 +78,18 @@ namespace Ralnomex.Tests
         }
 
         [Fact]
+        public void RenderToImage_PassesPositionRotationAndFlagsOn()
+        {
+            using var document = Ralnomex.Pdf.PdfDocument.Load(TestFiles.Sample);
+            var page = document.Pages[0];
+            using var image = page.RenderToImage(-100, 0, 792, 612, Ralnomex.Pdf.PageRotate.Rotate90, Ralnomex.Pdf.RenderFlags.Grayscale);
+            // The red square of the page's image, turned a quarter and moved left, drawn grey.
+            page.PageToDevice(-100, 0, 792, 612, Ralnomex.Pdf.PageRotate.Rotate90, 405, 630, out var x, out var y);
+            var pixel = Pixel(image, x, y);
+            Assert.True(pixel[0] < 200 && pixel[0] == pixel[1] && pixel[1] == pixel[2], string.Join(",", pixel));
+        }
+
+        [Fact]
         public void RenderPage_WithAnnotations_DrawsTheirMarks()
         {
             using var host = new ViewerHost();
