@@ -153,9 +153,10 @@ namespace Ralnomex.Qt.Multimedia
                     var size = reader.ReadInt32();
                     if (chunk == "fmt ")
                     {
-                        reader.ReadInt32();
+                        // Format and channels, then the sample rate, come before the byte rate.
+                        reader.ReadInt64();
                         byteRate = reader.ReadInt32();
-                        reader.BaseStream.Seek(size - 8, SeekOrigin.Current);
+                        reader.BaseStream.Seek(size - 12, SeekOrigin.Current);
                     }
                     else if (chunk == "data")
                         return byteRate > 0 ? size * 1000L / byteRate : 0;
