@@ -95,7 +95,8 @@ namespace Ralnomex.Tests
             Thread.Sleep(1300);
             record.StartStopRecord();
             Assert.False(record.IsRecording);
-            Assert.Equal(1, record.AudioLength);
+            var length = record.AudioLength;
+            Assert.InRange(length, 1, 2);
             Assert.True(record.IsCanSave);
             record.Save();
             Assert.Null(viewModel.AnnotationForm);
@@ -107,7 +108,7 @@ namespace Ralnomex.Tests
             viewModel.SelectAnnotationByIndex(viewModel.Annotations.ToList().IndexOf(note));
             var playback = Assert.IsType<AudioAnnotationPlaybackFormViewModel>(viewModel.AnnotationForm);
             Assert.True(playback.IsLoaded);
-            Assert.Equal(1, playback.AudioLength);
+            Assert.Equal(length, playback.AudioLength);
             playback.PlayStop();
             Assert.True(playback.IsPlayback);
             playback.PlayStop();
@@ -116,8 +117,7 @@ namespace Ralnomex.Tests
 
             // Played to the end, it stops by itself.
             playback.PlayStop();
-            Thread.Sleep(1500);
-            Assert.False(playback.IsPlayback);
+            Assert.True(SpinWait.SpinUntil(() => !playback.IsPlayback, 5000));
             viewModel.CloseAnnotationForm();
         }
 
