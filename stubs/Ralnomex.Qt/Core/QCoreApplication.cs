@@ -5,9 +5,6 @@ namespace Ralnomex.Qt.Core
 {
     public enum DispatchPriority
     {
-        Low,
-        Normal,
-        High,
         Critical
     }
 

@@ -9,19 +9,8 @@ namespace Ralnomex.Internal.Qml
 {
     public enum NetVariantType
     {
-        Invalid,
         Bool,
-        Char,
-        Int,
-        UInt,
-        Long,
-        ULong,
-        Float,
-        Double,
-        Real = Double,
-        String,
-        DateTime,
-        Object
+        Real
     }
 
     /// <summary>

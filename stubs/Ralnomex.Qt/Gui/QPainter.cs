@@ -11,7 +11,6 @@ namespace Ralnomex.Qt
         public enum ClipOperation
         {
             NoClip = 0,
-            Replace = 1,
             Intersect = 2
         }
     }
@@ -28,7 +27,6 @@ namespace Ralnomex.Qt.Gui
         public enum RenderHint
         {
             Antialiasing = 0x01,
-            TextAntialiasing = 0x02,
             SmoothPixmapTransform = 0x04
         }
 

@@ -11,11 +11,7 @@ namespace Ralnomex.Qt.Multimedia
     {
         public enum EncodingQuality
         {
-            VeryLowQuality,
-            LowQuality,
-            NormalQuality,
-            HighQuality,
-            VeryHighQuality
+            HighQuality = 3
         }
     }
 
@@ -30,17 +26,14 @@ namespace Ralnomex.Qt.Multimedia
     {
         public enum StateEnum
         {
-            StoppedState,
-            RecordingState,
-            PausedState
+            StoppedState = 0,
+            RecordingState = 1
         }
 
         public enum ErrorEnum
         {
-            NoError,
-            ResourceError,
-            FormatError,
-            OutOfSpaceError
+            NoError = 0,
+            ResourceError = 1
         }
     }
 

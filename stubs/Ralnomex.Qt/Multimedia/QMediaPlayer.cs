@@ -17,29 +17,21 @@ namespace Ralnomex.Qt.Multimedia
     {
         public enum StateEnum
         {
-            StoppedState,
-            PlayingState,
-            PausedState
+            StoppedState = 0,
+            PlayingState = 1
         }
 
         public enum MediaStatusEnum
         {
-            UnknownMediaStatus,
-            NoMedia,
-            LoadingMedia,
-            LoadedMedia,
-            StalledMedia,
-            BufferingMedia,
-            BufferedMedia,
-            EndOfMedia,
-            InvalidMedia
+            LoadingMedia = 2,
+            LoadedMedia = 3,
+            InvalidMedia = 8
         }
 
         public enum ErrorEnum
         {
-            NoError,
-            ResourceError,
-            FormatError
+            NoError = 0,
+            FormatError = 2
         }
 
         private readonly Stopwatch _clock = new Stopwatch();

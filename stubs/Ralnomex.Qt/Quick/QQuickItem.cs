@@ -93,15 +93,13 @@ namespace Ralnomex.Qt.Quick
         public enum RenderTargetEnum
         {
             Image,
-            FramebufferObject,
-            InvertedYFramebufferObject
+            FramebufferObject
         }
 
         [Flags]
         public enum PerformanceHintEnum
         {
-            None = 0,
-            FastFBOResizing = 1
+            None = 0
         }
 
         public event EventHandler UpdateRequested;

@@ -22,8 +22,6 @@ namespace Ralnomex.Pdf
 
         protected List<T> Items { get; } = new List<T>();
 
-        public bool IsDisposed => _disposed;
-
         public int Count
         {
             get

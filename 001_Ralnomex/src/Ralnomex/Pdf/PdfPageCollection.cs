@@ -12,8 +12,6 @@ public class PdfPageCollection : ReadOnlyList<PdfPage>, IDisposable
 
     public PdfDocument Document { get; }
 
-    public bool IsDisposed => _disposed;
-
     public event EventHandler<PdfPageEventArgs>? PageLoaded;
 
     /// <summary>
