@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace Ralnomex.Pdf
 {
@@ -9,7 +7,7 @@ namespace Ralnomex.Pdf
     /// by InitItems; a child is made by CreateItemAtIndex the first time it is reached, and its
     /// position in Items is its native index.
     /// </summary>
-    public abstract class HandleObjectCollection<T> : IReadOnlyList<T>, IDisposable where T : class, IDisposable
+    public abstract class HandleObjectCollection<T> : ReadOnlyList<T>, IDisposable where T : class, IDisposable
     {
         #region Fields
 
@@ -18,31 +16,19 @@ namespace Ralnomex.Pdf
 
         #endregion
 
-        #region Properties
-
-        protected List<T> Items { get; } = new List<T>();
-
-        public int Count
-        {
-            get
-            {
-                InitItems();
-                return Items.Count;
-            }
-        }
-
-        public T this[int index]
-        {
-            get
-            {
-                InitItems();
-                return Items[index] ?? (Items[index] = CreateItemAtIndex(index));
-            }
-        }
-
-        #endregion
-
         #region Methods
+
+        protected override int GetCount()
+        {
+            InitItems();
+            return Items.Count;
+        }
+
+        protected override T GetItem(int index)
+        {
+            InitItems();
+            return Items[index] ?? (Items[index] = CreateItemAtIndex(index));
+        }
 
         /// <summary>
         /// Fills Items on the first call only; later calls leave it as it is.
@@ -67,17 +53,6 @@ namespace Ralnomex.Pdf
         protected void Resurrect()
         {
             _disposed = false;
-        }
-
-        public IEnumerator<T> GetEnumerator()
-        {
-            for (var i = 0; i < Count; i++)
-                yield return this[i];
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         #endregion
