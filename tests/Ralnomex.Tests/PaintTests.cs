@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using Ralnomex.Pdf.View;
 using Ralnomex.Qt.Gui;
 using Xunit;
@@ -7,13 +6,6 @@ namespace Ralnomex.Tests
 {
     public class PaintTests
     {
-        private static byte[] Pixel(QImage image, int x, int y)
-        {
-            var bytes = new byte[4];
-            Marshal.Copy(image.ScanLine(y) + x * 4, bytes, 0, 4);
-            return bytes;
-        }
-
         [Fact]
         public void DrawCanvas_PaintsPageOverlaysAnnotationsAndStrokes()
         {
@@ -30,11 +22,11 @@ namespace Ralnomex.Tests
             // The page's sharp render, its red image square, the red stroke, and no page left of
             // the page.
             var (sx, sy) = host.ViewportPoint(page, 410, 630);
-            Assert.Equal(new byte[] { 0, 0, 255, 255 }, Pixel(image, (int)sx, (int)sy));
-            Assert.Equal(new byte[] { 0, 0, 255, 255 }, Pixel(image, (int)x + 25, (int)y));
-            Assert.Equal(0, Pixel(image, 5, 300)[3]);
+            Assert.Equal(new byte[] { 0, 0, 255, 255 }, ViewerHost.Pixel(image, (int)sx, (int)sy));
+            Assert.Equal(new byte[] { 0, 0, 255, 255 }, ViewerHost.Pixel(image, (int)x + 25, (int)y));
+            Assert.Equal(0, ViewerHost.Pixel(image, 5, 300)[3]);
             var (nx, ny) = host.ViewportPoint(page, 310, 710);
-            var note = Pixel(image, (int)nx - 15, (int)ny);
+            var note = ViewerHost.Pixel(image, (int)nx - 15, (int)ny);
             Assert.True(note[0] > note[2], string.Join(",", note));
         }
 
@@ -51,13 +43,13 @@ namespace Ralnomex.Tests
 
             using var image = ViewerHost.Paint(popup);
             // Inside the box: the fill; the corners outside the rounding: untouched.
-            Assert.Equal(new byte[] { 0, 255, 255, 255 }, Pixel(image, 100, 80));
-            Assert.Equal(0, Pixel(image, 1, 118)[3]);
+            Assert.Equal(new byte[] { 0, 255, 255, 255 }, ViewerHost.Pixel(image, 100, 80));
+            Assert.Equal(0, ViewerHost.Pixel(image, 1, 118)[3]);
             // The pointer rises above the box into the top strip.
-            Assert.Equal(255, Pixel(image, 80, 15)[3]);
-            Assert.Equal(0, Pixel(image, 150, 15)[3]);
+            Assert.Equal(255, ViewerHost.Pixel(image, 80, 15)[3]);
+            Assert.Equal(0, ViewerHost.Pixel(image, 150, 15)[3]);
             // The border is dark.
-            Assert.True(Pixel(image, 100, 118)[1] < 100);
+            Assert.True(ViewerHost.Pixel(image, 100, 118)[1] < 100);
         }
     }
 }

@@ -8,13 +8,6 @@ namespace Ralnomex.Tests
 {
     public class PdfViewImageTests
     {
-        private static byte[] Pixel(QImage image, int x, int y)
-        {
-            var bytes = new byte[4];
-            System.Runtime.InteropServices.Marshal.Copy(image.ScanLine(y) + x * 4, bytes, 0, 4);
-            return bytes;
-        }
-
         [Fact]
         public void Thumbnails_AreCachedReusedRebuiltAndDeleted()
         {
@@ -39,14 +32,14 @@ namespace Ralnomex.Tests
                 using (var host = new ViewerHost(documentId: "doc/1"))
                 {
                     host.ViewModel.SwitchThumbnailMode(true);
-                    Assert.True(Pixel(ViewerHost.Image(host.ViewModel.Pages[0].Thumb), 5, 5)[0] < 50);
+                    Assert.True(ViewerHost.Pixel(ViewerHost.Image(host.ViewModel.Pages[0].Thumb), 5, 5)[0] < 50);
 
                     // A new thumbnail width makes it stale, so it is rendered again.
                     host.ViewModel.Pages[0].ClearImage();
                     host.ThumbWidth = 100;
                     host.UpdateInfo();
                     var rebuilt = ViewerHost.Image(host.ViewModel.Pages[0].Thumb);
-                    Assert.True(Pixel(rebuilt, 5, 5)[0] > 200);
+                    Assert.True(ViewerHost.Pixel(rebuilt, 5, 5)[0] > 200);
                     Assert.Equal(rebuilt.Width, new QImage(cached).Width);
                 }
 
@@ -85,7 +78,7 @@ namespace Ralnomex.Tests
             using var image = page.RenderToImage(-100, 0, 792, 612, Ralnomex.Pdf.PageRotate.Rotate90, Ralnomex.Pdf.RenderFlags.Grayscale);
             // The red square of the page's image, turned a quarter and moved left, drawn grey.
             page.PageToDevice(-100, 0, 792, 612, Ralnomex.Pdf.PageRotate.Rotate90, 405, 630, out var x, out var y);
-            var pixel = Pixel(image, x, y);
+            var pixel = ViewerHost.Pixel(image, x, y);
             Assert.True(pixel[0] < 200 && pixel[0] == pixel[1] && pixel[1] == pixel[2], string.Join(",", pixel));
         }
 
@@ -97,8 +90,8 @@ namespace Ralnomex.Tests
             using var plain = host.ViewModel.RenderPage(page, false, 1);
             using var marked = host.ViewModel.RenderPage(page, false, 1, withAnnotations: true);
             // The text note's round mark is centred on page (310, 710), image (310, 82).
-            Assert.Equal(new byte[] { 255, 255, 255, 255 }, Pixel(plain, 290, 82));
-            var mark = Pixel(marked, 290, 82);
+            Assert.Equal(new byte[] { 255, 255, 255, 255 }, ViewerHost.Pixel(plain, 290, 82));
+            var mark = ViewerHost.Pixel(marked, 290, 82);
             Assert.True(mark[0] > mark[2], string.Join(",", mark));
         }
     }

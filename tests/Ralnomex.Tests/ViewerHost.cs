@@ -86,6 +86,16 @@ namespace Ralnomex.Tests
         }
 
         /// <summary>
+        /// The BGRA bytes of one pixel.
+        /// </summary>
+        public static byte[] Pixel(QImage image, int x, int y)
+        {
+            var bytes = new byte[4];
+            System.Runtime.InteropServices.Marshal.Copy(image.ScanLine(y) + x * 4, bytes, 0, 4);
+            return bytes;
+        }
+
+        /// <summary>
         /// Paints an item onto a new image of the viewport's size, as the scene graph would.
         /// </summary>
         public static QImage Paint(QQuickPaintedItem item)
