@@ -831,12 +831,13 @@ namespace Ralnomex.Pdf.View
 
 		/// <summary>
 		/// An id is only derived when none was given and caching is enabled, because the hash reads
-		/// the whole stream. It runs after PdfDocument.Load, on the same stream.
+		/// the whole stream. It runs after PdfDocument.Load, on the same stream, from its start.
 		/// </summary>
 		private void CheckDocumentId(Stream stream)
 		{
 			if (!String.IsNullOrEmpty(_documentId) || String.IsNullOrEmpty(ThumbnailFolder))
 				return;
+			stream.Position = 0;
 			_documentId = Sha1Helper.ComputeSha1(stream);
 		}
 
@@ -1181,9 +1182,10 @@ namespace Ralnomex.Pdf.View
 			if (_ignoreInfoUpdate)
 				return;
 			// Below MIN_WIDTH the view is treated as not laid out: all pages become invisible and
-			// none of the stored geometry is updated.
+			// only the width is stored, so the next usable size lays the pages out again.
 			if (width < MIN_WIDTH)
 			{
+				_width = width;
 				ClearVisibility();
 				return;
 			}

@@ -61,6 +61,13 @@ namespace Ralnomex.Tests
             Assert.Equal(IconNames.Key, read.Icon.Name);
             Assert.Equal(Color.FromRgba(0, 0, 255, 255), read.Icon.Color);
             Assert.Equal(310, read.Icon.Left);
+
+            read.Text = "";
+            read.CreateDate = null;
+            using var cleared = Reopen(reopened);
+            var empty = (PdfTextAnnotation)cleared.Pages[0].Annotations[1];
+            Assert.Equal("", empty.Text);
+            Assert.Null(empty.CreateDate);
         }
 
         [Fact]
@@ -133,7 +140,10 @@ namespace Ralnomex.Tests
             Assert.Equal("New note", readNote.Text);
             Assert.Equal("Eve", readNote.Author);
             Assert.Equal(new RectF(10, 20, 30, 40), new RectF(readNote.Icon.Left, readNote.Icon.Top, readNote.Icon.Right, readNote.Icon.Bottom));
-            Assert.Equal(2, Assert.Single(((PdfInkAnnotation)read[1]).Strokes).Length);
+            var readInk = (PdfInkAnnotation)read[1];
+            Assert.Equal(2, Assert.Single(readInk.Strokes).Length);
+            // The first stroke alone gives the bounds.
+            Assert.Equal(new RectF(1, 2, 3, 4), readInk.Bounds);
             var attachment = ((PdfFileAttachmentAnnotation)read[2]).Attachment;
             Assert.Equal("sound.wav", attachment.Name);
             Assert.Equal(new byte[] { 1, 2, 3 }, attachment.Content);
@@ -144,11 +154,13 @@ namespace Ralnomex.Tests
         {
             using var document = PdfDocument.Load(TestFiles.Sample);
             var annotations = document.Pages[0].Annotations;
-            var note = annotations[1];
-            annotations.DeleteAnnotation(note);
-            Assert.Equal(3, annotations.Count);
-            Assert.IsType<PdfInkAnnotation>(annotations[1]);
+            // By index before the annotations were listed.
             annotations.DeleteAnnotation(0);
+            Assert.Equal(3, annotations.Count);
+            var note = annotations[0];
+            Assert.IsType<PdfTextAnnotation>(note);
+            annotations.DeleteAnnotation(note);
+            Assert.IsType<PdfInkAnnotation>(annotations[0]);
             Assert.Throws<ArgumentException>(() => annotations.DeleteAnnotation(note));
             Assert.Throws<ArgumentOutOfRangeException>(() => annotations.DeleteAnnotation(5));
 

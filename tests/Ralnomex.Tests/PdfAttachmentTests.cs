@@ -19,6 +19,8 @@ namespace Ralnomex.Tests
             Assert.Equal("Read me first.", Encoding.ASCII.GetString(readme.Content));
 
             attachments.AddPdfAttachment(new PdfAttachment("data.bin", new byte[] { 9, 8, 7 }));
+            // The engine refuses an empty name, so that file is not listed.
+            attachments.AddPdfAttachment(new PdfAttachment("", new byte[] { 1 }));
             attachments.DeletePdfAttachment(readme);
             Assert.Throws<ArgumentException>(() => attachments.DeletePdfAttachment(readme));
             Assert.Throws<ArgumentOutOfRangeException>(() => attachments.DeletePdfAttachment(3));

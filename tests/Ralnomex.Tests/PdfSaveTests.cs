@@ -41,6 +41,10 @@ namespace Ralnomex.Tests
             using var stream = new MemoryStream();
             document.Save(stream, SaveFlags.Incremental);
             Assert.True(stream.Length > new FileInfo(TestFiles.Sample).Length);
+
+            using var versioned = new MemoryStream();
+            document.Save(versioned, SaveFlags.NoIncremental, 14);
+            Assert.StartsWith("%PDF-1.4", System.Text.Encoding.ASCII.GetString(versioned.ToArray(), 0, 8));
         }
 
         [Fact]

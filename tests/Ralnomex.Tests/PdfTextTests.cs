@@ -15,6 +15,7 @@ namespace Ralnomex.Tests
             Assert.True(text.CountChars > 60);
             Assert.Equal('H', text.GetCharacter(0));
             Assert.Equal(FirstLine, text.GetText(0, FirstLine.Length));
+            Assert.Equal("", text.GetText(0, 0));
             Assert.Equal(18, text.GetFontSize(0), 1);
         }
 
@@ -36,6 +37,7 @@ namespace Ralnomex.Tests
             using var document = PdfDocument.Load(TestFiles.Sample);
             var text = document.Pages[0].Text;
             Assert.Equal(FirstLine, text.GetBoundedText(60, 745, 400, 715));
+            Assert.Equal("", text.GetBoundedText(500, 300, 590, 250));
 
             var box = text.GetCharBox(0);
             Assert.InRange(box.Left, 71, 74);

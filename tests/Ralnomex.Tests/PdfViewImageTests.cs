@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text;
 using Ralnomex.Pdf.View;
 using Ralnomex.Qt.Gui;
 using Xunit;
@@ -47,6 +48,14 @@ namespace Ralnomex.Tests
                 Assert.False(File.Exists(cached));
                 PdfViewModel.DeleteThumbnail("doc/1");
                 Assert.False(Directory.Exists(Path.Combine(folder, "doc_1")));
+
+                // Without an id the whole file is hashed: one changed word gives another cache.
+                var copy = Path.Combine(folder, "copy.pdf");
+                File.WriteAllBytes(copy, Encoding.Latin1.GetBytes(Encoding.Latin1.GetString(File.ReadAllBytes(TestFiles.Sample)).Replace("Hello", "Jello")));
+                foreach (var file in new[] { TestFiles.Sample, copy })
+                    using (var host = new ViewerHost(file))
+                        ViewerHost.Image(host.ViewModel.Pages[0].Thumb);
+                Assert.Equal(2, Directory.GetDirectories(folder).Length);
             }
             finally
             {

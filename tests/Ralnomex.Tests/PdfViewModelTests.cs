@@ -71,6 +71,9 @@ namespace Ralnomex.Tests
             // Too narrow a view counts as not laid out: nothing is visible.
             viewModel.UpdateInfo(0, 0, 10, 10, 0, 0, 0, 0, 0);
             Assert.Empty(viewModel.VisiblePages);
+            // Back at the old size, the pages are laid out again.
+            host.UpdateInfo();
+            Assert.NotEmpty(viewModel.VisiblePages);
         }
 
         [Fact]

@@ -67,12 +67,16 @@ internal class PdfSaver : IDisposable
             _document = document;
             FPDF_FILEWRITE_ stream = new FPDF_FILEWRITE_
             {
-                Version = _version,
+                Version = 1,
                 WriteBlock = _writeBlock,
             };
             using (stream)
             {
-                if (Pdfium.FPDF_SaveAsCopy(document.Handle, stream, (uint)_flags) == 0)
+                // A given file version is written into the header; 0 keeps the document's own.
+                var saved = _version != 0
+                    ? Pdfium.FPDF_SaveWithVersion(document.Handle, stream, (uint)_flags, _version)
+                    : Pdfium.FPDF_SaveAsCopy(document.Handle, stream, (uint)_flags);
+                if (saved == 0)
                     throw new PdfiumException("Failed to save PDF document");
             }
         }
@@ -83,7 +87,7 @@ internal class PdfSaver : IDisposable
     }
 
     /// <summary>
-    /// A 0 return marks the block as failed. If FPDF_SaveAsCopy then returns 0, Save throws.
+    /// A 0 return marks the block as failed. If the native save then returns 0, Save throws.
     /// </summary>
     private int WriteToStream(nint pThis, nint pData, uint size)
     {

@@ -81,6 +81,11 @@ namespace Ralnomex.Pdf
 			return Lock(() => { return fpdf_save.FPDF_SaveAsCopy(document, pFileWrite, flags); });
 		}
 
+		internal static int FPDF_SaveWithVersion(FpdfDocumentT document, FPDF_FILEWRITE_ pFileWrite, uint flags, int fileVersion)
+		{
+			return Lock(() => { return fpdf_save.FPDF_SaveWithVersion(document, pFileWrite, flags, fileVersion); });
+		}
+
 		internal static int FPDF_ImportPages(FpdfDocumentT dest_doc, FpdfDocumentT src_doc, string pagerange, int index)
 		{
 			return Lock(() => { return fpdf_ppo.FPDF_ImportPages(dest_doc, src_doc, pagerange, index); });
@@ -829,13 +834,13 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// Encodes the value as UTF-16 and passes a ref to its first unit. A null value is encoded
-		/// as an empty string. No terminator is appended here.
+		/// Encodes the value as UTF-16 with its terminating zero and passes a ref to its first
+		/// unit. A null value is encoded as an empty string.
 		/// </summary>
 		private static bool SetString(SetStringFunc setStringFunc, string value)
 		{
 			var s = default(ushort[]);
-			var b = Encoding.Unicode.GetBytes(value ?? string.Empty);
+			var b = Encoding.Unicode.GetBytes((value ?? string.Empty) + "\0");
 			s = ByteArrayToUshortArray(b);
 
 			var r = Lock(() => { return setStringFunc(ref s[0]); });
@@ -1029,8 +1034,9 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// The native count is in characters. Doubling it gives extra room, and the unused zero
-		/// units are trimmed after decoding.
+		/// The native count is in characters. Doubling it gives extra room, one more unit keeps
+		/// room for the terminator when the count is 0, and the unused zero units are trimmed
+		/// after decoding.
 		/// </summary>
 		internal static string FPDFTextGetBoundedText(FpdfTextpageT text_page, double left, double top, double right, double bottom)
 		{
@@ -1038,7 +1044,7 @@ namespace Ralnomex.Pdf
 			{
 				ushort buffer = default;
 				var bytesCount = fpdf_text.FPDFTextGetBoundedText(text_page, left, top, right, bottom, ref buffer, (int)0);
-				var buf = new ushort[bytesCount * 2];
+				var buf = new ushort[bytesCount * 2 + 1];
 				bytesCount = fpdf_text.FPDFTextGetBoundedText(text_page, left, top, right, bottom, ref buf[0], bytesCount);
 				return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');
 			});
@@ -1079,14 +1085,14 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// The engine writes count characters plus a terminator. Twice count ushorts leaves room
-		/// for that, and the leftover zeros are trimmed.
+		/// The engine writes count characters plus a terminator. Twice count ushorts plus one
+		/// leaves room for that, also when count is 0, and the leftover zeros are trimmed.
 		/// </summary>
 		internal static string FPDFTextGetText(FpdfTextpageT text_page, int start_index, int count)
 		{
 			return Lock(() =>
 			{
-				var buffer = new ushort[count * 2];
+				var buffer = new ushort[count * 2 + 1];
 				fpdf_text.FPDFTextGetText(text_page, start_index, count, ref buffer[0]);
 
 				return Encoding.Unicode.GetString(UshortArrayToByteArray(buffer)).TrimEnd('\0');
@@ -1119,14 +1125,14 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// The name is encoded to UTF-16 inside the lock, and a ref to its first unit is passed to
-		/// the engine.
+		/// The name is encoded to UTF-16 with its terminating zero inside the lock, and a ref to its
+		/// first unit is passed to the engine.
 		/// </summary>
 		internal static FpdfAttachmentT FPDFDocAddAttachment(FpdfDocumentT document, string name)
 		{
 			return Lock(() =>
 			{
-				var bytes = Encoding.Unicode.GetBytes(name);
+				var bytes = Encoding.Unicode.GetBytes(name + "\0");
 				var ushorts = ByteArrayToUshortArray(bytes);
 				return fpdf_attachment.FPDFDocAddAttachment(document, ref ushorts[0]);
 			});

@@ -129,10 +129,10 @@ namespace Ralnomex.Pdf.Annotations
 
         public void DeleteAnnotation(int index)
         {
+            InitItems();
             if(index < 0 || index >= Items.Count)
                 throw new ArgumentOutOfRangeException(nameof(index));
 
-            InitItems();
             // Unvisited slots are still null placeholders, so there is nothing to close.
             Items[index]?.Dispose();
 

@@ -49,7 +49,7 @@ namespace Ralnomex.Pdf.Annotations {
                         _items[i] = null;
                     _items[insertIndex] = newItem;
                 }
-                // Bounds are only widened here to take in the new stroke; they never shrink.
+                // The first stroke alone gives the bounds; later ones only widen them, never shrink.
                 UpdateBounds(newItem);
             }
 
@@ -142,7 +142,7 @@ namespace Ralnomex.Pdf.Annotations {
 
             void UpdateBounds(PointF[] newItem) {
                 var bounds = _parent.Bounds;
-                var results = CalcBounds(newItem, bounds);
+                var results = CalcBounds(newItem, _items.Count > 1 ? bounds : null);
                 // Skips the engine call when the stroke adds nothing to the current bounds.
                 if(results == bounds)
                     return;
