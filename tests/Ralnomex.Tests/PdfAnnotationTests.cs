@@ -4,6 +4,7 @@ using System.Linq;
 using Ralnomex.Pdf;
 using Ralnomex.Pdf.Annotations;
 using Ralnomex.Pdf.Attachments;
+using Ralnomex.Pdf.Utilities;
 using Xunit;
 
 namespace Ralnomex.Tests
@@ -39,6 +40,10 @@ namespace Ralnomex.Tests
             Assert.Equal("Remember the milk", note.Text);
             Assert.Equal(new DateTimeOffset(2024, 1, 2, 3, 4, 5, TimeSpan.FromHours(1)), note.CreateDate);
             Assert.Equal(new DateTimeOffset(2024, 2, 3, 4, 5, 6, TimeSpan.Zero), note.ModifyDate);
+            // Dates as short as the year, and offsets without their minutes.
+            Assert.Equal(new DateTimeOffset(2023, 1, 1, 0, 0, 0, TimeSpan.Zero), "D:2023".ConvertStringToDateTime());
+            Assert.Equal(new DateTimeOffset(2023, 5, 1, 0, 0, 0, TimeSpan.Zero), "D:202305".ConvertStringToDateTime());
+            Assert.Equal(new DateTimeOffset(2024, 1, 2, 3, 4, 5, TimeSpan.FromHours(-5)), "D:20240102030405-05".ConvertStringToDateTime());
             Assert.Equal(Color.FromRgba(255, 255, 0, 255), note.Icon.Color);
             Assert.Equal(300, note.Icon.Left);
             Assert.Equal(20, note.Icon.Width);
@@ -92,6 +97,8 @@ namespace Ralnomex.Tests
             Assert.Equal(new RectF(50, 60, 250, 500), ink.Bounds);
 
             ink.Strokes.Clear();
+            Assert.Empty(ink.Strokes);
+            ink.Strokes.Assign(new PointF[0][]);
             Assert.Empty(ink.Strokes);
             ink.Strokes.Assign(new[] { new[] { new PointF(10, 20), new PointF(30, 40) } });
             ink.Color = Color.FromRgba(0, 128, 0, 255);

@@ -14,6 +14,8 @@ namespace Ralnomex.Tests
         {
             using var document = PdfDocument.Load(TestFiles.Sample);
             var attachments = document.Attachments;
+            // An entry this list lacks, as one skipped on load, comes first in the engine's list.
+            Pdfium.FPDFDocAddAttachment(document.Handle, "a.txt");
             var readme = Assert.Single(attachments);
             Assert.Equal("readme.txt", readme.Name);
             Assert.Equal("Read me first.", Encoding.ASCII.GetString(readme.Content));

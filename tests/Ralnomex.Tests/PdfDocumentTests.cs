@@ -7,6 +7,18 @@ namespace Ralnomex.Tests
 {
     public class PdfDocumentTests
     {
+        /// <summary>
+        /// Gives at most 100 bytes a read, as a network stream may.
+        /// </summary>
+        private sealed class ShortReadStream : MemoryStream
+        {
+            public ShortReadStream(byte[] bytes) : base(bytes) { }
+
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, System.Math.Min(count, 100));
+
+            public override int Read(System.Span<byte> buffer) => base.Read(buffer[..System.Math.Min(buffer.Length, 100)]);
+        }
+
         [Fact]
         public void Load_OpensFromBytesFileStreamAndLoader()
         {
@@ -18,6 +30,9 @@ namespace Ralnomex.Tests
             using (var stream = new MemoryStream(bytes))
             using (var fromStream = PdfDocument.Load(stream))
                 Assert.Equal(2, fromStream.Pages.Count);
+            using (var stream = new ShortReadStream(bytes))
+            using (var fromStream = PdfDocument.Load(stream))
+                Assert.Equal("Sample document", fromStream.Title);
 
             var loader = new PdfLoader((uint)bytes.Length, bytes);
             var reads = 0;

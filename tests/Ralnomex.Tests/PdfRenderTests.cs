@@ -79,6 +79,11 @@ namespace Ralnomex.Tests
                     status = page.ContinueProgressiveRender();
                 Assert.Equal(ProgressiveStatus.Done, status);
                 page.CancelProgressiveRender();
+
+                // Disposed while a render runs, the page closes it and stays unloaded.
+                page.StartProgressiveRender(bitmap, 0, 0, Width, Height, PageRotate.Normal, RenderFlags.None);
+                page.Dispose();
+                Assert.False(page.IsLoaded);
             });
 
             Assert.Equal(new[] { "collection", "page" }, calls.GetRange(0, 2));

@@ -114,7 +114,8 @@ public class PdfLoader : IDisposable
 
     /// <summary>
     /// Every block callback returns 1 on success and 0 on any exception or missing source, and the
-    /// native loader treats 0 as a failed read.
+    /// native loader treats 0 as a failed read. A stream that ends before the block is full throws
+    /// from ReadExactly, so a short read fails too.
     /// </summary>
     private unsafe int GetBlockFromStream(nint param, uint position, byte* pBuf, uint size)
     {
@@ -126,7 +127,7 @@ public class PdfLoader : IDisposable
         {
             stream.Seek(position, SeekOrigin.Begin);
             byte[] bytes = new byte[size];
-            stream.Read(bytes, 0, (int)size);
+            stream.ReadExactly(bytes, 0, (int)size);
             Marshal.Copy(bytes, 0, (nint)pBuf, (int)size);
             return 1;
         }

@@ -336,14 +336,14 @@ public class PdfPage : IDisposable
     /// <summary>
     /// Runs on a thread-pool thread with its own pause state, which pauses at every check so
     /// cancellation is polled between steps. Cancelling stops early without an exception. The
-    /// render is closed after the loop whether it finished or was cancelled. ProgressiveRender is
-    /// not raised here.
+    /// render is closed after the loop whether it finished or was cancelled, and the pause state is
+    /// disposed after that. ProgressiveRender is not raised here.
     /// </summary>
     public async Task RenderAsync(PdfBitmap bitmap, int x, int y, int width, int height, PageRotate rotate, RenderFlags flags, CancellationToken? cancellationToken = null)
     {
         await Task.Run(() =>
         {
-            var state = new ProgressiveRenderState();
+            using var state = new ProgressiveRenderState();
             ProgressiveStatus status = (ProgressiveStatus)Pdfium.FPDF_RenderPageBitmapStart(bitmap.Handle, Handle, x, y, width, height, rotate, flags, state.Pause);
 
             while (status == ProgressiveStatus.ToBeContinued)
@@ -374,7 +374,9 @@ public class PdfPage : IDisposable
 
     public bool TransformWithClip(Matrix matrix, RectF clipRect)
     {
-        return Pdfium.FPDFPageTransFormWithClip(Handle, matrix.ToFS_MATRIX_(), clipRect.ToFS_RECTF_()) == 1;
+        using var fsMatrix = matrix.ToFS_MATRIX_();
+        using var fsClipRect = clipRect.ToFS_RECTF_();
+        return Pdfium.FPDFPageTransFormWithClip(Handle, fsMatrix, fsClipRect) == 1;
     }
 
     /// <summary>
@@ -393,19 +395,19 @@ public class PdfPage : IDisposable
     }
 
     /// <summary>
-    /// The handle is cleared first so that nested calls see the page as unloaded. Annotations, page
-    /// objects and text are disposed before FPDF_ClosePage because they hold handles tied to the
-    /// page.
+    /// A progressive render is closed first, on the handle it runs on. The handle is then cleared
+    /// so that nested calls see the page as unloaded. Annotations, page objects and text are
+    /// disposed before FPDF_ClosePage because they hold handles tied to the page.
     /// </summary>
     private void Unload()
     {
+        CancelProgressiveRender();
+
         FpdfPageT? handle = _handle;
         _handle = null;
 
         if (handle != null)
         {
-            CancelProgressiveRender();
-
             _annotations?.Dispose();
             _pageObjects?.Dispose();
             Text.Dispose();

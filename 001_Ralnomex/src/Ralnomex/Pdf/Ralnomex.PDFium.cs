@@ -624,15 +624,14 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// The name is passed as a UTF-16 buffer by ref to its first element. An empty or null name
-		/// gives an empty array with no element to reference, so a single zero unit is passed
-		/// instead.
+		/// The name is passed as a UTF-16 buffer with its terminating zero, by ref to its first
+		/// element. A null name is passed as an empty one.
 		/// </summary>
 		internal static FpdfAttachmentT FPDFAnnotAddFileAttachment(FpdfAnnotationT annot, string name)
 		{
 			ushort buf = default;
 			var s = default(ushort[]);
-			var b = Encoding.Unicode.GetBytes(name ?? string.Empty);
+			var b = Encoding.Unicode.GetBytes((name ?? string.Empty) + "\0");
 			s = ByteArrayToUshortArray(b);
 			if (s.Length == 0)
 				return Lock(() => { return fpdf_annot.FPDFAnnotAddFileAttachment(annot, ref buf); });
@@ -1149,15 +1148,15 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// This method calls the engine directly, outside the shared lock. The first call returns
-		/// the size, which is used as the ushort count for the buffer.
+		/// Each engine call runs inside the lock. The first call returns the size, which is used as
+		/// the ushort count for the buffer.
 		/// </summary>
 		internal static string FPDFAttachmentGetName(FpdfAttachmentT attachment)
 		{
 			ushort buffer = default;
-			var bytesCount = fpdf_attachment.FPDFAttachmentGetName(attachment, ref buffer, (uint)0);
+			var bytesCount = Lock(() => { return fpdf_attachment.FPDFAttachmentGetName(attachment, ref buffer, (uint)0); });
 			var buf = new ushort[bytesCount];
-			bytesCount = fpdf_attachment.FPDFAttachmentGetName(attachment, ref buf[0], bytesCount);
+			bytesCount = Lock(() => { return fpdf_attachment.FPDFAttachmentGetName(attachment, ref buf[0], bytesCount); });
 			return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');
 		}
 
@@ -1175,7 +1174,7 @@ namespace Ralnomex.Pdf
 		{
 			return Lock(() =>
 			{
-				var bytes = Encoding.Unicode.GetBytes(value ?? string.Empty);
+				var bytes = Encoding.Unicode.GetBytes((value ?? string.Empty) + "\0");
 				var ushorts = ByteArrayToUshortArray(bytes);
 				return fpdf_attachment.FPDFAttachmentSetStringValue(attachment, key, ref ushorts[0]);
 			}) != 0;
@@ -1197,15 +1196,15 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// Runs outside the shared lock. The array is pinned only for this call, with its byte
-		/// length passed as uint.
+		/// Runs inside the lock. The array is pinned only for this call, with its byte length
+		/// passed as uint.
 		/// </summary>
 		internal static bool FPDFAttachmentSetFile(FpdfAttachmentT attachment, FpdfDocumentT document, byte[] file)
 		{
 			var g = GCHandle.Alloc(file, GCHandleType.Pinned);
 			try
 			{
-				return fpdf_attachment.FPDFAttachmentSetFile(attachment, document, g.AddrOfPinnedObject(), (uint)file.Length) != 0;
+				return Lock(() => { return fpdf_attachment.FPDFAttachmentSetFile(attachment, document, g.AddrOfPinnedObject(), (uint)file.Length); }) != 0;
 			}
 			finally
 			{
@@ -1214,14 +1213,14 @@ namespace Ralnomex.Pdf
 		}
 
 		/// <summary>
-		/// Runs outside the shared lock. The first call with a zero pointer reports the size and
-		/// returns 0 when there is no file, and buffer is then left unchanged. The second call
-		/// fills the array, which is handed back even if that call fails.
+		/// Each engine call runs inside the lock. The first call with a zero pointer reports the
+		/// size and returns 0 when there is no file, and buffer is then left unchanged. The second
+		/// call fills the array, which is handed back even if that call fails.
 		/// </summary>
 		internal static bool FPDFAttachmentGetFile(FpdfAttachmentT attachment, ref byte[] buffer)
 		{
 			uint rawLength = default;
-			if (fpdf_attachment.FPDFAttachmentGetFile(attachment, IntPtr.Zero, 0, ref rawLength) == 0)
+			if (Lock(() => { return fpdf_attachment.FPDFAttachmentGetFile(attachment, IntPtr.Zero, 0, ref rawLength); }) == 0)
 				return false;
 
 			var length = rawLength;
@@ -1230,7 +1229,7 @@ namespace Ralnomex.Pdf
 			var h = GCHandle.Alloc(bytes, GCHandleType.Pinned);
 			try
 			{
-				var r = fpdf_attachment.FPDFAttachmentGetFile(attachment, h.AddrOfPinnedObject(), length, ref rawLength) != 0;
+				var r = Lock(() => { return fpdf_attachment.FPDFAttachmentGetFile(attachment, h.AddrOfPinnedObject(), length, ref rawLength); }) != 0;
 				buffer = bytes;
 				return r;
 			}

@@ -45,7 +45,7 @@ namespace Ralnomex.Pdf.Annotations {
                     _items.Add(newItem);
                 else {
                     _items.Add(null);
-                    for(int i = 0; i < _items.Count - 2; i++)
+                    for(int i = 0; i < _items.Count - 1; i++)
                         _items[i] = null;
                     _items[insertIndex] = newItem;
                 }
@@ -78,7 +78,9 @@ namespace Ralnomex.Pdf.Annotations {
                 RectF? bounds = null;
                 foreach(var v in _items)
                     bounds = CalcBounds(v, bounds);
-                SetBounds(bounds.Value);
+                // With no strokes there are no bounds to set, and the rectangle is kept.
+                if(bounds.HasValue)
+                    SetBounds(bounds.Value);
             }
 
             /// <summary>

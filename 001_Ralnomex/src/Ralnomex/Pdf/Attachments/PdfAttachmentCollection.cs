@@ -46,11 +46,24 @@ namespace Ralnomex.Pdf.Attachments
             if(fpdfAttachment != null 
                && Pdfium.FPDFAttachmentSetFile(fpdfAttachment, _document.Handle, pdfAttachment.Content))
             {
-                // The engine keeps the files sorted by name, so the new one is listed where the
-                // engine put it.
-                var count = Pdfium.FPDFDocGetAttachmentCount(_document.Handle);
-                Items.Insert(Enumerable.Range(0, count).First(i => Pdfium.FPDFAttachmentGetName(Pdfium.FPDFDocGetAttachment(_document.Handle, i)) == pdfAttachment.Name), pdfAttachment);
+                // The engine keeps the files sorted by name, so the new one is listed after the
+                // listed files that come before it there.
+                var nativeIndex = NativeIndex(pdfAttachment.Name);
+                Items.Insert(Items.Count(item => NativeIndex(item.Name) < nativeIndex), pdfAttachment);
             }
+            // A file whose content could not be written is not left unlisted in the document.
+            else if (fpdfAttachment != null)
+                Pdfium.FPDFDocDeleteAttachment(_document.Handle, NativeIndex(pdfAttachment.Name));
+        }
+
+        /// <summary>
+        /// The engine's index of the file with this name. Entries skipped on load are not listed,
+        /// so it can be higher than the item's index.
+        /// </summary>
+        private int NativeIndex(string name)
+        {
+            var count = Pdfium.FPDFDocGetAttachmentCount(_document.Handle);
+            return Enumerable.Range(0, count).First(i => Pdfium.FPDFDocGetAttachment(_document.Handle, i) is { } attachment && Pdfium.FPDFAttachmentGetName(attachment) == name);
         }
 
         public void DeletePdfAttachment(PdfAttachment pdfAttachment)
@@ -59,14 +72,14 @@ namespace Ralnomex.Pdf.Attachments
                 throw new ArgumentNullException(nameof(pdfAttachment));
 
             var index = Items.IndexOf(pdfAttachment);
-            // The item index is passed to the engine, which is only right while no native entries
-            // were skipped on load.
+            // The engine is given the file's native index, which differs from the item index when
+            // native entries were skipped on load.
             if (index < 0 || index >= Items.Count)
                 throw new ArgumentException("Not an attachment of this collection");
 
             // The managed entry is removed only if the native delete succeeded, keeping both lists
             // in step.
-            if (Pdfium.FPDFDocDeleteAttachment(_document.Handle, index))
+            if (Pdfium.FPDFDocDeleteAttachment(_document.Handle, NativeIndex(pdfAttachment.Name)))
                 Items.RemoveAt(index);
         }
 
@@ -75,7 +88,7 @@ namespace Ralnomex.Pdf.Attachments
             if(index < 0 || index >= Items.Count)
                 throw new ArgumentOutOfRangeException(nameof(index));
 
-            if(Pdfium.FPDFDocDeleteAttachment(_document.Handle, index))
+            if(Pdfium.FPDFDocDeleteAttachment(_document.Handle, NativeIndex(Items[index].Name)))
                 Items.RemoveAt(index);
         }
 

@@ -25,8 +25,8 @@ namespace Ralnomex.Pdf.Utilities
         int length = str.Length;
 
         int year = 0;
-        int month = 0;
-        int day = 0;
+        int month = 1;
+        int day = 1;
         int hour = 0;
         int min = 0;
         int sec = 0;
@@ -35,13 +35,15 @@ namespace Ralnomex.Pdf.Utilities
         int offMin = 0;
         char offSign = 'Z';
 
-        // Fields are read only when the string is long enough. "D:2023" is shorter than 10, so it
-        // keeps year 0, which makes the DateTime constructor throw.
-        if (length >= 10)
+        // Fields are read only when the string is long enough. Month and day may be left out, as
+        // in "D:2023", and then stay 1.
+        if (length >= 6)
         {
           year = int.Parse(str.Substring(2, 4));
-          month = int.Parse(str.Substring(6, 2));
-          day = int.Parse(str.Substring(8, 2));
+          if (length >= 8)
+            month = int.Parse(str.Substring(6, 2));
+          if (length >= 10)
+            day = int.Parse(str.Substring(8, 2));
 
           if (length >= 16)
           {
@@ -49,15 +51,16 @@ namespace Ralnomex.Pdf.Utilities
             min = int.Parse(str.Substring(12, 2));
             sec = int.Parse(str.Substring(14, 2));
 
-            // The offset needs 22 characters, e.g. "+05'30": hour at 17–18, a separator at 19,
-            // minutes at 20–21.
-            if (length >= 22)
+            // The offset hour needs 19 characters, e.g. "+05": hour at 17–18. Its minutes, as in
+            // "+05'30", follow a separator at 19, at 20–21.
+            if (length >= 19)
             {
               offSign = str[16];
               if (offSign != 'Z')
               {
                 offHour = int.Parse(str.Substring(17, 2));
-                offMin = int.Parse(str.Substring(20, 2));
+                if (length >= 22)
+                  offMin = int.Parse(str.Substring(20, 2));
               }
             }
           }
@@ -89,9 +92,8 @@ namespace Ralnomex.Pdf.Utilities
 
     public static string ConvertDateTimeToString(this DateTimeOffset? dateTime)
     {
-      // Writes "D:" then the digits and an offset such as "+05:30", which uses a colon rather than
-      // an apostrophe.
-      return dateTime.HasValue ? dateTime.Value.ToString("\\D\\:yyyyMMddHHmmsszzz") : null;
+      // Writes "D:" then the digits and an offset such as "+05'30'", in the apostrophe form.
+      return dateTime.HasValue ? dateTime.Value.ToString("\\D\\:yyyyMMddHHmmsszz") + dateTime.Value.Offset.ToString("\\'mm\\'") : null;
     }
   }
 }
