@@ -61,7 +61,7 @@ namespace Ralnomex.Pdf.View
             base.PerformanceHints = PerformanceHintEnum.None;
 
             // Polls every 500 ms and ends the session after more than 2 seconds without pointer
-            // contact.
+            // contact; a pointer still held down keeps it open.
             _changingTimer = new System.Timers.Timer(500)
             {
                 Enabled = false
@@ -70,7 +70,7 @@ namespace Ralnomex.Pdf.View
             // before it touches zones and painting.
             _changingTimer.Elapsed += (s, e) =>
             {
-                if (DateTime.Now.Subtract(_lastContactTime).TotalSeconds > 2)
+                if (_currentZone == null && DateTime.Now.Subtract(_lastContactTime).TotalSeconds > 2)
                 {
                     PdfViewModel.RunInDispatcher(() => {
                         EndDraw();
@@ -833,6 +833,7 @@ namespace Ralnomex.Pdf.View
             {
                 // The list is replaced only on change, so untouched polylines keep their identity.
                 _polylinies = list;
+                ClearBounds();
             }
             _isChanged |= isChanged;
             return isChanged;

@@ -29,8 +29,8 @@ namespace Ralnomex.Pdf.View
                   {
                       painter.SetRenderHint(QPainter.RenderHint.Antialiasing, true);
                       // Annotations are drawn in page units, and the painter scale maps them to
-                      // image pixels.
-                      painter.Scale(zoomFactor, zoomFactor);
+                      // image pixels at the size FitSize gave the image.
+                      painter.Scale(width / pageViewModel.PageWidth, height / pageViewModel.PageHeight);
                       foreach (var annotation in annotations)
                       {
                           var annotationDrawObject = pageViewModel.CreateAnnotationDrawObject(annotation);

@@ -884,10 +884,10 @@ namespace Ralnomex.Pdf.View
 		}
 
 		/// <summary>
-		/// Page geometry is computed on the calling thread, which may be a worker thread through
-		/// LoadAsync, while all property notifications are posted to the main thread. Any failure
-		/// marks the view as having no document. The return value reads IsNoDocument before the
-		/// posted failure handler may have run, so it can report success on a failed load.
+		/// The page view models are made on the calling thread, which may be a worker thread
+		/// through LoadAsync, while the page list, its geometry and all property notifications are
+		/// handled on the main thread. Any failure marks the view as having no document and
+		/// returns false.
 		/// </summary>
 		public bool Load(Stream stream, bool closeStream = true)
 		{
@@ -897,31 +897,30 @@ namespace Ralnomex.Pdf.View
 				CheckDocumentId(stream);
 				_document = document;
 				_document.Pages.PageLoaded += OnPageLoaded;
-				foreach (var page in document.Pages)
-				{
-					var pageViewModel = new PdfPageViewModel(this, page, _dataProvider?.GetPageSize(page.PageIndex));
-					_pages.Add(pageViewModel);
-
-					// NaN marks "no page seen yet", so the first page always sets the maximum.
-					if (Single.IsNaN(_maxWidth) || _maxWidth < pageViewModel.PageWidth)
-						_maxWidth = pageViewModel.PageWidth;
-					if (Single.IsNaN(_maxHeight) || _maxHeight < pageViewModel.PageHeight)
-						_maxHeight = pageViewModel.PageHeight;
-				}
-
-				CalculateThumbnailSize();
-				var newWidth = -1.0f;
-				var newHeight = -1.0f;
-				// Layout waits until QML has reported a usable size; otherwise UpdateInfo computes
-				// it later.
-				var calculate = (_width > MIN_WIDTH && _height > 0);
-				if (calculate)
-					CalculatePages();
+				var pages = document.Pages.Select(page => new PdfPageViewModel(this, page, _dataProvider?.GetPageSize(page.PageIndex))).ToList();
 
 				RunInDispatcher(() =>
 				{
+					foreach (var pageViewModel in pages)
+					{
+						_pages.Add(pageViewModel);
+
+						// NaN marks "no page seen yet", so the first page always sets the maximum.
+						if (Single.IsNaN(_maxWidth) || _maxWidth < pageViewModel.PageWidth)
+							_maxWidth = pageViewModel.PageWidth;
+						if (Single.IsNaN(_maxHeight) || _maxHeight < pageViewModel.PageHeight)
+							_maxHeight = pageViewModel.PageHeight;
+					}
+
+					CalculateThumbnailSize();
+					var newWidth = -1.0f;
+					var newHeight = -1.0f;
+					// Layout waits until QML has reported a usable size; otherwise UpdateInfo
+					// computes it later.
+					var calculate = (_width > MIN_WIDTH && _height > 0);
 					if (calculate)
 					{
+						CalculatePages();
 						RecalcContentSize(_isThumbnailMode, out newWidth, out newHeight);
 						ContentWidth = newWidth;
 						ContentHeight = newHeight;
@@ -940,6 +939,7 @@ namespace Ralnomex.Pdf.View
 					IsNoDocument = true;
 					IsLoaded = true;
 				});
+				return false;
 			}
 			return !IsNoDocument;
 		}
@@ -1490,7 +1490,8 @@ namespace Ralnomex.Pdf.View
 				_savedYOffset = _yOffset;
 				_savedXOffset = _xOffset;
 				var index = GetCurrentPageIndex();
-				if (index >= 0)
+				// Without pages there is no thumbnail to centre.
+				if (index >= 0 && index < _pages.Count)
 				{
 					var page = _pages[index].Thumb;
 					var correctionY = (_height - page.DisplayRectangle.Height) / 2;
@@ -1921,8 +1922,10 @@ namespace Ralnomex.Pdf.View
 			var page = _visiblePages.FirstOrDefault(page => page.Current.DisplayRectangle.Contains(x, y));
 			if (page == null)
 				return;
-			var pageX = x - page.Current.DisplayRectangle.X;
-			var pageY = y - page.Current.DisplayRectangle.Y;
+			// The point is taken relative to the page the selection started on, also over another
+			// page.
+			var pageX = x - _selectTextPage.Current.DisplayRectangle.X;
+			var pageY = y - _selectTextPage.Current.DisplayRectangle.Y;
 			_selectTextPage.SelectTextContinue(pageX, pageY);
 		}
 

@@ -452,9 +452,9 @@ namespace Ralnomex.Pdf.View
 					cornerOffset = Math.Max(cornerPadding, Math.Min(cornerOffset, height - topRightRadiusH - bottomRightRadiusH - cornerWidth - cornerPadding));
 					// The pointer tip sits on the current right edge, and the box is then narrowed
 					// so its right side meets the pointer base.
-					cornerPath.MoveTo(dx + width - cornerSize, cornerOffset + dy + topLeftRadiusH);
-					cornerPath.LineTo(dx + width, cornerOffset + dy + topLeftRadiusH + cornerWidth / 2);
-					cornerPath.LineTo(dx + width - cornerSize, cornerOffset + dy + topLeftRadiusH + cornerWidth);
+					cornerPath.MoveTo(dx + width - cornerSize, cornerOffset + dy + topRightRadiusH);
+					cornerPath.LineTo(dx + width, cornerOffset + dy + topRightRadiusH + cornerWidth / 2);
+					cornerPath.LineTo(dx + width - cornerSize, cornerOffset + dy + topRightRadiusH + cornerWidth);
 					width -= cornerSize;
 					break;
 				case Side.Bottom:

@@ -50,6 +50,16 @@ namespace Ralnomex.Tests
             Assert.Equal(0, ViewerHost.Pixel(image, 150, 15)[3]);
             // The border is dark.
             Assert.True(ViewerHost.Pixel(image, 100, 118)[1] < 100);
+
+            // On the right, the pointer keeps clear of the top right corner's own rounding.
+            popup.BorderWidth = 0;
+            popup.Radius = 0;
+            popup.TopRightRadius = 40;
+            popup.CornerSide = PopupComponent.Side.Right;
+            popup.CornerOffset = 0;
+            using var right = ViewerHost.Paint(popup);
+            Assert.Equal(255, ViewerHost.Pixel(right, 195, 70)[3]);
+            Assert.Equal(0, ViewerHost.Pixel(right, 195, 30)[3]);
         }
     }
 }

@@ -115,9 +115,16 @@ namespace Ralnomex.Tests
             Assert.False(playback.IsPlayback);
             Assert.Equal(0, playback.AudioPosition);
 
-            // Played to the end, it stops by itself.
+            // Played to the end, it stops by itself; the shown position follows the timer.
+            var shown = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            playback.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(playback.AudioPositionString))
+                    shown.Enqueue(playback.AudioPositionString);
+            };
             playback.PlayStop();
             Assert.True(SpinWait.SpinUntil(() => !playback.IsPlayback, 5000));
+            Assert.Contains("00:01", shown);
             viewModel.CloseAnnotationForm();
         }
 

@@ -102,6 +102,13 @@ namespace Ralnomex.Tests
             Assert.Equal(new byte[] { 255, 255, 255, 255 }, ViewerHost.Pixel(plain, 290, 82));
             var mark = ViewerHost.Pixel(marked, 290, 82);
             Assert.True(mark[0] > mark[2], string.Join(",", mark));
+
+            // At zoom 5 the image is capped at 3072 pixels high, and the mark keeps its page spot.
+            using var capped = host.ViewModel.RenderPage(page, false, 5, withAnnotations: true, annotationsZoomFactor: 1);
+            Assert.Equal(3072, capped.Height);
+            var scale = 3072f / 792;
+            mark = ViewerHost.Pixel(capped, (int)(290 * scale), (int)(82 * scale));
+            Assert.True(mark[0] > mark[2], string.Join(",", mark));
         }
     }
 }

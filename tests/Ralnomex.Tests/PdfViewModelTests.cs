@@ -51,6 +51,8 @@ namespace Ralnomex.Tests
             Assert.True(broken.IsNoDocument);
             Assert.True(broken.IsLoaded);
             Assert.Equal(0, broken.TotalPages);
+            broken.SwitchThumbnailMode(true);
+            Assert.True(broken.IsThumbnailMode);
         }
 
         [Fact]

@@ -181,6 +181,7 @@ namespace Ralnomex.Pdf.View.AnnotationForm
 			PdfViewModel.RunInDispatcher(() =>
 			{
 				OnPropertyChanged(nameof(AudioPosition));
+				OnPropertyChanged(nameof(AudioPositionString));
 
 				if (IsPlayback)
 				{

@@ -120,8 +120,9 @@ namespace Ralnomex.Pdf.View.Audio
 			_player?.Dispose();
 			_player = null;
 
-			// The temporary copy is deleted after the player is released.
-			File.Delete(_filePath);
+			// The temporary copy, if LoadAsync made one, is deleted after the player is released.
+			if (_filePath != null)
+				File.Delete(_filePath);
 		}
 
 		private void CheckError()
