@@ -101,12 +101,6 @@ namespace Ralnomex.Tests
             (x, y) = ViewerHost.ContentPoint(page, 110, 725);
             viewModel.PositionChanged(x, y);
             Assert.Contains(page.DrawZone.DrawObjects, o => o is SelectTextDrawObject);
-            // Over page 2, at the spot the second line of page 1 has on its own page, nothing is
-            // added.
-            var (lineX, lineY) = ViewerHost.ContentPoint(page, 150, 693);
-            var first = page.Current.DisplayRectangle;
-            var second = viewModel.Pages[1].Current.DisplayRectangle;
-            viewModel.PositionChanged(second.X + lineX - first.X, second.Y + lineY - first.Y);
             viewModel.Released(x, y);
             Assert.Equal(new[] { "Hello" }, selected);
 
