@@ -726,8 +726,8 @@ namespace Ralnomex.Pdf.View
     {
         private bool _isChanged;
 
-        internal IReadOnlyList<PolylineDrawObject> Polylinies => _polylinies;
-        private List<PolylineDrawObject> _polylinies = new List<PolylineDrawObject>();
+        internal IReadOnlyList<PolylineDrawObject> Polylines => _polylines;
+        private List<PolylineDrawObject> _polylines = new List<PolylineDrawObject>();
 
         internal GraphicDrawObject(PdfGraphicAnnotationViewModel annotationViewModel) : base(annotationViewModel)
         {
@@ -746,7 +746,7 @@ namespace Ralnomex.Pdf.View
                     {
                         polylineDrawObject.AddPoint(p.X, p.Y);
                     }
-                    _polylinies.Add(polylineDrawObject);
+                    _polylines.Add(polylineDrawObject);
                 }
             }
         }
@@ -762,12 +762,12 @@ namespace Ralnomex.Pdf.View
         {
             // When selected, a wider translucent outline is drawn under the ink, sized from the
             // first polyline's width plus 3.
-            if(IsSelected && _polylinies.Count > 0)
+            if(IsSelected && _polylines.Count > 0)
             {
                 painter.Save();
-                int penWidth = _polylinies[0].PenWidth + 3;
+                int penWidth = _polylines[0].PenWidth + 3;
                 painter.SetPen("#882196F3", penWidth, PenStyle.SolidLine, PenCapStyle.RoundCap, PenJoinStyle.RoundJoin);
-                foreach (var polylineDrawObject in _polylinies)
+                foreach (var polylineDrawObject in _polylines)
                 {
                     polylineDrawObject.PaintPolyline(painter);
                 }
@@ -775,7 +775,7 @@ namespace Ralnomex.Pdf.View
             }
 
             painter.Save();
-            foreach (var polylineDrawObject in _polylinies)
+            foreach (var polylineDrawObject in _polylines)
             {
                 polylineDrawObject.Paint(painter);
             }
@@ -784,7 +784,7 @@ namespace Ralnomex.Pdf.View
 
         public override bool Contains(float x, float y, float radius)
         {
-            foreach (var polylineDrawObject in _polylinies)
+            foreach (var polylineDrawObject in _polylines)
             {
                 if(polylineDrawObject.Contains(x, y, radius))
                 {
@@ -813,7 +813,7 @@ namespace Ralnomex.Pdf.View
 
             bool isChanged = false;
             List<PolylineDrawObject> list = new List<PolylineDrawObject>();
-            foreach (var polylineDrawObject in _polylinies)
+            foreach (var polylineDrawObject in _polylines)
             {
                 List<PolylineDrawObject> results = polylineDrawObject.ErasePoints(x, y, radius);
                 if (results != null)
@@ -832,7 +832,7 @@ namespace Ralnomex.Pdf.View
             if (isChanged)
             {
                 // The list is replaced only on change, so untouched polylines keep their identity.
-                _polylinies = list;
+                _polylines = list;
                 ClearBounds();
             }
             _isChanged |= isChanged;
@@ -841,7 +841,7 @@ namespace Ralnomex.Pdf.View
 
         protected override RectangleF GetBounds()
         {
-            if (_polylinies.Count == 0)
+            if (_polylines.Count == 0)
             {
                 // An annotation with no polylines reports empty bounds instead of the inverted
                 // extremes.
@@ -849,7 +849,7 @@ namespace Ralnomex.Pdf.View
             }
 
             RectangleF bounds = RectangleF.Empty;
-            foreach (var polylineDrawObject in _polylinies)
+            foreach (var polylineDrawObject in _polylines)
             {
                 if (bounds.IsEmpty)
                 {

@@ -371,9 +371,9 @@ namespace Ralnomex.Pdf.View
                   -rect.X * renderPageScale,
                   -rect.Y * renderPageScale);
 
-              var rect2 = new RectF(0, 0, width, height);
+              var clipping = new RectF(0, 0, width, height);
               
-              page.RenderWithMatrix(bitmap, matrix, rect2, RenderFlags.None);
+              page.RenderWithMatrix(bitmap, matrix, clipping, RenderFlags.None);
           }
 
           // Stored in page units, the same space as the other draw objects.

@@ -129,17 +129,17 @@ namespace Ralnomex.Pdf.View
 
 		public void SelectAnnotationByIndex(int index)
 		{
-			var pa = AnnotationByIndex(index);
+			var annotation = AnnotationByIndex(index);
 			// Selecting the already selected annotation toggles it off.
-			if (pa != null)
-				SelectedAnnotation = SelectedAnnotation == pa ? null : pa;
+			if (annotation != null)
+				SelectedAnnotation = SelectedAnnotation == annotation ? null : annotation;
 		}
 
 		public void DeleteAnnotationByIndex(int index)
 		{
-			var pa = AnnotationByIndex(index);
-			if (pa != null)
-				RemoveAnnotation(pa);
+			var annotation = AnnotationByIndex(index);
+			if (annotation != null)
+				RemoveAnnotation(annotation);
 		}
 
 		private AnnotationDrawObject _tempPointAnnotation;
@@ -339,7 +339,7 @@ namespace Ralnomex.Pdf.View
 			{
 				if (drawObject is GraphicDrawObject graphicDrawObject && graphicDrawObject.AnnotationViewModel is PdfGraphicAnnotationViewModel annotation)
 				{
-					var strokes = ConvertToStroke(graphicDrawObject.Polylinies);
+					var strokes = ConvertToStroke(graphicDrawObject.Polylines);
 					annotation.Strokes = strokes;
 					UpdateAnnotation(annotation);
 				}
@@ -446,7 +446,7 @@ namespace Ralnomex.Pdf.View
 				var pageHeight = pdfPage.Height;
 				foreach (var annotation in pdfPage.Annotations)
 				{
-					PdfAnnotationViewModel newAnnotaton = null;
+					PdfAnnotationViewModel newAnnotation = null;
 					var author = annotation.Author ?? "";
 					var isCreatedByUser = (author == Author);
 					var createDate = annotation.CreateDate;
@@ -463,7 +463,7 @@ namespace Ralnomex.Pdf.View
 								Math.Min(top, bottom),
 								Math.Max(left, right) - Math.Min(left, right),
 								Math.Max(top, bottom) - Math.Min(top, bottom));
-							newAnnotaton = new PdfTextAnnotationViewModel(
+							newAnnotation = new PdfTextAnnotationViewModel(
 								textAnnotation.Text ?? "",
 								"T",
 								"Arial",
@@ -484,7 +484,7 @@ namespace Ralnomex.Pdf.View
 							var fileName = TemporaryWavFileName();
 							File.WriteAllBytes(fileName, bytes);
 							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, ((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Left, ((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Top, out var iconX, out var iconY);
-							newAnnotaton = new PdfAudioAnnotationViewModel(
+							newAnnotation = new PdfAudioAnnotationViewModel(
 								fileName,
 								"S",
 								"Arial",
@@ -517,13 +517,13 @@ namespace Ralnomex.Pdf.View
 								newStroke.Points = newStrokePoints.ToArray();
 								strokes.Add(newStroke);
 							}
-							newAnnotaton = new PdfGraphicAnnotationViewModel(strokes, author, pageViewModel.Number, createDate, isCreatedByUser);
+							newAnnotation = new PdfGraphicAnnotationViewModel(strokes, author, pageViewModel.Number, createDate, isCreatedByUser);
 							break;
 					}
-					if (newAnnotaton != null)
+					if (newAnnotation != null)
 					{
-						newAnnotaton.Tag = annotation;
-						annotations.Add(newAnnotaton);
+						newAnnotation.Tag = annotation;
+						annotations.Add(newAnnotation);
 					}
 				}
 			}
@@ -956,15 +956,15 @@ namespace Ralnomex.Pdf.View
 		/// When the content is smaller than the viewport, the upper bound goes negative and
 		/// Math.Max pins x to 0 and y to -_topMargin.
 		/// </summary>
-		private System.Drawing.PointF CheckScroll(float x, float y, float contentWidth = 0.0f, float contentHeght = 0.0f)
+		private System.Drawing.PointF CheckScroll(float x, float y, float contentWidth = 0.0f, float contentHeight = 0.0f)
 		{
 			if (contentWidth == 0.0f)
 				contentWidth = _contentWidth;
-			if (contentHeght == 0.0f)
-				contentHeght = _contentHeight;
+			if (contentHeight == 0.0f)
+				contentHeight = _contentHeight;
 			return new System.Drawing.PointF(
 				Math.Max(0.0f, Math.Min(x, contentWidth - _width)),
-				Math.Max(-_topMargin, Math.Min(y, contentHeght - _height)));
+				Math.Max(-_topMargin, Math.Min(y, contentHeight - _height)));
 		}
 
 		/// <summary>
@@ -1045,9 +1045,9 @@ namespace Ralnomex.Pdf.View
 					var zone = pageViewModel.DrawZone;
 					if (zone != null)
 					{
-						var xx = pageX + zone.TranslateX + zone.X;
-						var yy = pageY + zone.TranslateY + zone.Y;
-						if (zone.DrawObjectFromPoint(xx, yy) is AnnotationDrawObject annotationDrawObject)
+						var zoneX = pageX + zone.TranslateX + zone.X;
+						var zoneY = pageY + zone.TranslateY + zone.Y;
+						if (zone.DrawObjectFromPoint(zoneX, zoneY) is AnnotationDrawObject annotationDrawObject)
 						{
 							SetSelectAnnotation(annotationDrawObject.AnnotationViewModel, true, pageX, pageY);
 							return true;
@@ -1442,8 +1442,8 @@ namespace Ralnomex.Pdf.View
 				return 0;
 			if (_pages.Count == 0)
 				return 0;
-			var p0 = _pages[_pages.Count - 1].Full.DisplayRectangle;
-			if (_yOffset + _height >= p0.Y + p0.Height)
+			var lastPage = _pages[_pages.Count - 1].Full.DisplayRectangle;
+			if (_yOffset + _height >= lastPage.Y + lastPage.Height)
 				return _pages.Count - 1;
 			for (int i = 0; i < _pages.Count; i++)
 			{
@@ -1563,13 +1563,13 @@ namespace Ralnomex.Pdf.View
 			foreach (var page in pages)
 			{
 				CalculateFullPage(page, ref offsetY);
-				float xx = xOffset + x * _thumbWidth;
+				float thumbX = xOffset + x * _thumbWidth;
 				if (x >= 1)
-					xx += x * _thumbHMargin;
-				float yy = _padding + y * _thumbHeight;
+					thumbX += x * _thumbHMargin;
+				float thumbY = _padding + y * _thumbHeight;
 				if (y >= 1)
-					yy += y * _thumbVMargin;
-				page.Thumb.DisplayRectangle = new RectangleF(xx, yy, _thumbWidth, _thumbHeight);
+					thumbY += y * _thumbVMargin;
+				page.Thumb.DisplayRectangle = new RectangleF(thumbX, thumbY, _thumbWidth, _thumbHeight);
 				x++;
 				if (x >= count)
 				{
@@ -1607,17 +1607,17 @@ namespace Ralnomex.Pdf.View
 		/// look swapped: full mode uses _thumbVMargin and thumbnail mode uses _padding. Keep them
 		/// in step with any layout change. With no pages the height is 0.
 		/// </summary>
-		private void RecalcContentSize(bool isThumbnaiMode, out float newWidth, out float newHeight)
+		private void RecalcContentSize(bool isThumbnailMode, out float newWidth, out float newHeight)
 		{
-			newWidth = isThumbnaiMode ? _width : _width * _userZoom;
+			newWidth = isThumbnailMode ? _width : _width * _userZoom;
 			var lastPage = _pages.LastOrDefault();
 			if (lastPage == null)
 			{
 				newHeight = 0;
 				return;
 			}
-			var data = isThumbnaiMode ? lastPage.Thumb : lastPage.Full;
-			var margin = isThumbnaiMode ? _padding : _thumbVMargin;
+			var data = isThumbnailMode ? lastPage.Thumb : lastPage.Full;
+			var margin = isThumbnailMode ? _padding : _thumbVMargin;
 			newHeight = data.DisplayRectangle.Y + data.DisplayRectangle.Height + margin;
 		}
 
@@ -2002,9 +2002,9 @@ namespace Ralnomex.Pdf.View
 					var zone = page.DrawZone;
 					if (zone != null)
 					{
-						var xx = pageX + zone.TranslateX + zone.X;
-						var yy = pageY + zone.TranslateY + zone.Y;
-						var drawObject = zone.DrawObjectFromPoint(xx, yy);
+						var zoneX = pageX + zone.TranslateX + zone.X;
+						var zoneY = pageY + zone.TranslateY + zone.Y;
+						var drawObject = zone.DrawObjectFromPoint(zoneX, zoneY);
 						if (drawObject != null && drawObject is AnnotationDrawObject)
 						{
 							CursorShape = CursorShapeEnum.PointingHandCursor;

@@ -97,9 +97,9 @@ namespace Ralnomex.Pdf {
     /// <summary>
     /// Goes through the constructor, so swapped native corners are normalised.
     /// </summary>
-    internal static RectF ToRectF(this FS_RECTF_ fsSizeF)
+    internal static RectF ToRectF(this FS_RECTF_ fsRectF)
     {
-      return new RectF(fsSizeF.Left, fsSizeF.Top, fsSizeF.Right, fsSizeF.Bottom);
+      return new RectF(fsRectF.Left, fsRectF.Top, fsRectF.Right, fsRectF.Bottom);
     }
   }
 }

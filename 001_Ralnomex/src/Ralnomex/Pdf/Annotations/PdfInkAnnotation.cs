@@ -118,11 +118,11 @@ namespace Ralnomex.Pdf.Annotations {
                 float top = float.MinValue, bottom = float.MaxValue;
                 float left = float.MaxValue, right = float.MinValue;
                 if(currentBounds.HasValue) {
-                    var rc = (RectF)currentBounds;
-                    top = Math.Max(rc.Top, rc.Bottom);
-                    bottom = Math.Min(rc.Top, rc.Bottom);
-                    right = Math.Max(rc.Left, rc.Right);
-                    left = Math.Min(rc.Left, rc.Right);
+                    var bounds = currentBounds.Value;
+                    top = Math.Max(bounds.Top, bounds.Bottom);
+                    bottom = Math.Min(bounds.Top, bounds.Bottom);
+                    right = Math.Max(bounds.Left, bounds.Right);
+                    left = Math.Min(bounds.Left, bounds.Right);
                 }
                 for(int i = 0; i < stroke.Length; i++) {
                     if(stroke[i].Y > top) top = stroke[i].Y;
@@ -238,15 +238,15 @@ namespace Ralnomex.Pdf.Annotations {
             if(values.Length < 4)
                 return false;
             // Invariant culture so a decimal point parses the same under every locale.
-            if(!float.TryParse(values[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float rng))
+            if(!float.TryParse(values[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float red))
                 return false;
-            if(!float.TryParse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float rny))
+            if(!float.TryParse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float green))
                 return false;
-            if(!float.TryParse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float rnb))
+            if(!float.TryParse(values[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float blue))
                 return false;
-            r = (uint)(rng * 255);
-            g = (uint)(rny * 255);
-            b = (uint)(rnb * 255);
+            r = (uint)(red * 255);
+            g = (uint)(green * 255);
+            b = (uint)(blue * 255);
             a = 255;
             return true;
         }

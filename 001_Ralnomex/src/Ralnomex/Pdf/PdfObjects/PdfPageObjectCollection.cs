@@ -53,21 +53,21 @@ namespace Ralnomex.Pdf.PdfObjects
         /// </summary>
         private PdfObject CreatePageObjectByType(Pdfium.FPDF_PAGEOBJ_TYPE objectType, PDFiumCore.FpdfPageobjectT handle)
         {
-            PdfObject annot;
+            PdfObject pdfObject;
             switch(objectType)
             {
                 case Pdfium.FPDF_PAGEOBJ_TYPE.TEXT:
-                    annot = new PdfTextObject(GetChildHandle, _page.Text, handle);
+                    pdfObject = new PdfTextObject(GetChildHandle, _page.Text, handle);
                     break;
                 case Pdfium.FPDF_PAGEOBJ_TYPE.IMAGE:
-                    annot = new PdfImageObject(GetChildHandle, handle);
+                    pdfObject = new PdfImageObject(GetChildHandle, handle);
                     break;
                 default:
-                    annot = new PdfOtherObject(GetChildHandle, objectType, handle);
+                    pdfObject = new PdfOtherObject(GetChildHandle, objectType, handle);
                     break;
             }
             
-            return annot;
+            return pdfObject;
         }
         #endregion
     }
