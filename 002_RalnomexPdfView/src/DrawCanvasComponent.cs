@@ -1015,7 +1015,7 @@ namespace Ralnomex.Pdf.View
                 _pointsArray = _points.ToArray();
             }
 
-            if (_pointsArray.Count() > 1)
+            if (_pointsArray.Length > 1)
             {
                 painter.DrawPolyline(_pointsArray);
                 return;

@@ -453,8 +453,8 @@ namespace Ralnomex.Pdf.View
 					switch (annotation)
 					{
 						case PdfTextAnnotation textAnnotation:
-							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, ((PdfMarkAnnotation)textAnnotation).Icon.Left, ((PdfMarkAnnotation)textAnnotation).Icon.Top, out var left, out var top);
-							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, ((PdfMarkAnnotation)textAnnotation).Icon.Right, ((PdfMarkAnnotation)textAnnotation).Icon.Bottom, out var right, out var bottom);
+							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, textAnnotation.Icon.Left, textAnnotation.Icon.Top, out var left, out var top);
+							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, textAnnotation.Icon.Right, textAnnotation.Icon.Bottom, out var right, out var bottom);
 							// The page-to-device conversion flips the y axis, so corners are
 							// normalised with Min and Max; the note is anchored at the icon
 							// centre.
@@ -483,7 +483,7 @@ namespace Ralnomex.Pdf.View
 								continue;
 							var fileName = TemporaryWavFileName();
 							File.WriteAllBytes(fileName, bytes);
-							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, ((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Left, ((PdfMarkAnnotation)fileAttachmentAnnotation).Icon.Top, out var iconX, out var iconY);
+							pdfPage.PageToDevice(0, 0, Convert.ToInt32(pageWidth), Convert.ToInt32(pageHeight), PageRotate.Normal, fileAttachmentAnnotation.Icon.Left, fileAttachmentAnnotation.Icon.Top, out var iconX, out var iconY);
 							newAnnotation = new PdfAudioAnnotationViewModel(
 								fileName,
 								"S",
@@ -1697,9 +1697,8 @@ namespace Ralnomex.Pdf.View
 			}
 			if (thumbMode != null)
 			{
-				var changeTheMode = (bool)thumbMode;
 				foreach (var page in pages)
-					page.IsThumbnailMode = changeTheMode;
+					page.IsThumbnailMode = thumbMode.Value;
 			}
 			if (_isThumbnailMode)
 			{
@@ -1750,7 +1749,7 @@ namespace Ralnomex.Pdf.View
 					var rect = page.Current.DisplayRectangle;
 					if (displayArea.IntersectsWith(rect))
 					{
-						var zoom = _isThumbnailMode ? (float)Math.Min(rect.Width / page.PageWidth, rect.Height / page.PageHeight) : ZoomFactor * _userZoom;
+						var zoom = _isThumbnailMode ? Math.Min(rect.Width / page.PageWidth, rect.Height / page.PageHeight) : ZoomFactor * _userZoom;
 						var zone = page.GetDrawZone();
 						zone.ZoomFactor = zoom;
 						zone.TranslateX = -_xOffset;
@@ -2005,7 +2004,7 @@ namespace Ralnomex.Pdf.View
 						var zoneX = pageX + zone.TranslateX + zone.X;
 						var zoneY = pageY + zone.TranslateY + zone.Y;
 						var drawObject = zone.DrawObjectFromPoint(zoneX, zoneY);
-						if (drawObject != null && drawObject is AnnotationDrawObject)
+						if (drawObject is AnnotationDrawObject)
 						{
 							CursorShape = CursorShapeEnum.PointingHandCursor;
 							return;

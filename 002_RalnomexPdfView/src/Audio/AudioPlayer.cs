@@ -77,7 +77,7 @@ namespace Ralnomex.Pdf.View.Audio
 		public int Position
 		{
 			// Player milliseconds are rounded to seconds, e.g. 2600 ms reads as 3.
-			get => Convert.ToInt32(Math.Round((_player?.Position ?? 0) / (float)1000));
+			get => Convert.ToInt32(Math.Round((_player?.Position ?? 0) / 1000f));
 			set
 			{
 				if (_player == null) return;
@@ -85,7 +85,7 @@ namespace Ralnomex.Pdf.View.Audio
 			}
 		}
 
-		public int Length => Convert.ToInt32(Math.Round((_player?.Duration ?? 0) / (float)1000));
+		public int Length => Convert.ToInt32(Math.Round((_player?.Duration ?? 0) / 1000f));
 
 		public void Play()
 		{

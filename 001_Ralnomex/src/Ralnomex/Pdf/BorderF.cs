@@ -29,12 +29,7 @@ namespace Ralnomex.Pdf
 
     public override readonly bool Equals(object obj)
     {
-      if (obj is BorderF)
-      {
-        var borderF = (BorderF)obj;
-        return Equals(borderF);
-      }
-      return false;
+      return obj is BorderF borderF && Equals(borderF);
     }
 
     /// <summary>

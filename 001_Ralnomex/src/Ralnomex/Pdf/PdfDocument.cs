@@ -138,7 +138,7 @@ namespace Ralnomex.Pdf
             // means an empty or missing entry and yields "".
             if (bufferLength > 2)
             {
-                var buffer = new byte[(int)bufferLength];
+                var buffer = new byte[bufferLength];
                 // The buffer is pinned so the garbage collector cannot move it while PDFium writes
                 // into its address.
                 var gch = GCHandle.Alloc(buffer, GCHandleType.Pinned);

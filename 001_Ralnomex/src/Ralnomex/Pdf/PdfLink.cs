@@ -49,8 +49,7 @@ public class PdfLink : IDisposable
             if (_destinationLoaded)
                 return _destination;
 
-            FpdfDestT destHandle;
-            destHandle = Pdfium.FPDFLink_GetDest(_document.Handle, Handle);
+            FpdfDestT destHandle = Pdfium.FPDFLink_GetDest(_document.Handle, Handle);
             // Set before the action fallback so that a null outcome is cached too and the lookups
             // are not repeated.
             _destinationLoaded = true;

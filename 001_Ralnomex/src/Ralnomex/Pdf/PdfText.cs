@@ -31,7 +31,7 @@ public class PdfText : IDisposable
     private bool IsLoaded => _handle != null;
     public bool IsDisposed => _disposed;
 
-    public int CountChars => (int)Pdfium.FPDFTextCountChars(Handle);
+    public int CountChars => Pdfium.FPDFTextCountChars(Handle);
 
     internal PdfText(PdfPage page)
     {

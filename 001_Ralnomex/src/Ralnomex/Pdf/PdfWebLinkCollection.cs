@@ -66,14 +66,13 @@ namespace Ralnomex.Pdf
       var count = Pdfium.FPDFLinkCountRects(handle, linkIndex);
       for (var rectIndex = 0; rectIndex < count; rectIndex++)
       {
-        var index = rectIndex;
         double left = 0;
         double top = 0;
         double right = 0;
         double bottom = 0;
         // Rectangles the engine fails to return are skipped, so a link may end up with fewer
         // rectangles than its count, or none.
-        if (Pdfium.FPDFLinkGetRect(handle, linkIndex, index, ref left, ref top, ref right, ref bottom))
+        if (Pdfium.FPDFLinkGetRect(handle, linkIndex, rectIndex, ref left, ref top, ref right, ref bottom))
         {
           // RectF normalises the corners, so the engine's top and bottom order does not matter
           // here.

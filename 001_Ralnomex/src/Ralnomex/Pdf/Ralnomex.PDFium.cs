@@ -630,9 +630,8 @@ namespace Ralnomex.Pdf
 		internal static FpdfAttachmentT FPDFAnnotAddFileAttachment(FpdfAnnotationT annot, string name)
 		{
 			ushort buf = default;
-			var s = default(ushort[]);
 			var b = Encoding.Unicode.GetBytes((name ?? string.Empty) + "\0");
-			s = ByteArrayToUshortArray(b);
+			var s = ByteArrayToUshortArray(b);
 			if (s.Length == 0)
 				return Lock(() => { return fpdf_annot.FPDFAnnotAddFileAttachment(annot, ref buf); });
 			return Lock(() => { return fpdf_annot.FPDFAnnotAddFileAttachment(annot, ref s[0]); });
@@ -652,7 +651,7 @@ namespace Ralnomex.Pdf
 			return Lock(() =>
 			{
 				ushort buffer = default;
-				var bytesCount = fpdf_annot.FPDFAnnotGetAP(annot, (int)0, ref buffer, (uint)0);
+				var bytesCount = fpdf_annot.FPDFAnnotGetAP(annot, 0, ref buffer, 0);
 				if (bytesCount < 3)
 				{
 					return string.Empty;
@@ -660,7 +659,7 @@ namespace Ralnomex.Pdf
 				// The buffer is sized in ushorts from a byte count, so it has spare room. Trailing
 				// zero units are removed by the TrimEnd after decoding.
 				var buf = new ushort[bytesCount * 2];
-				bytesCount = fpdf_annot.FPDFAnnotGetAP(annot, (int)0, ref buf[0], bytesCount);
+				bytesCount = fpdf_annot.FPDFAnnotGetAP(annot, 0, ref buf[0], bytesCount);
 				return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');
 			});
 		}
@@ -838,9 +837,8 @@ namespace Ralnomex.Pdf
 		/// </summary>
 		private static bool SetString(SetStringFunc setStringFunc, string value)
 		{
-			var s = default(ushort[]);
 			var b = Encoding.Unicode.GetBytes((value ?? string.Empty) + "\0");
-			s = ByteArrayToUshortArray(b);
+			var s = ByteArrayToUshortArray(b);
 
 			var r = Lock(() => { return setStringFunc(ref s[0]); });
 
@@ -1020,7 +1018,7 @@ namespace Ralnomex.Pdf
 			return Lock(() =>
 			{
 				ushort buffer = default;
-				var bytesCount = fpdf_text.FPDFLinkGetURL(link_page, link_index, ref buffer, (int)0);
+				var bytesCount = fpdf_text.FPDFLinkGetURL(link_page, link_index, ref buffer, 0);
 				var buf = new ushort[bytesCount];
 				bytesCount = fpdf_text.FPDFLinkGetURL(link_page, link_index, ref buf[0], bytesCount);
 				return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');
@@ -1042,7 +1040,7 @@ namespace Ralnomex.Pdf
 			return Lock(() =>
 			{
 				ushort buffer = default;
-				var bytesCount = fpdf_text.FPDFTextGetBoundedText(text_page, left, top, right, bottom, ref buffer, (int)0);
+				var bytesCount = fpdf_text.FPDFTextGetBoundedText(text_page, left, top, right, bottom, ref buffer, 0);
 				var buf = new ushort[bytesCount * 2 + 1];
 				bytesCount = fpdf_text.FPDFTextGetBoundedText(text_page, left, top, right, bottom, ref buf[0], bytesCount);
 				return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');
@@ -1154,7 +1152,7 @@ namespace Ralnomex.Pdf
 		internal static string FPDFAttachmentGetName(FpdfAttachmentT attachment)
 		{
 			ushort buffer = default;
-			var bytesCount = Lock(() => { return fpdf_attachment.FPDFAttachmentGetName(attachment, ref buffer, (uint)0); });
+			var bytesCount = Lock(() => { return fpdf_attachment.FPDFAttachmentGetName(attachment, ref buffer, 0); });
 			var buf = new ushort[bytesCount];
 			bytesCount = Lock(() => { return fpdf_attachment.FPDFAttachmentGetName(attachment, ref buf[0], bytesCount); });
 			return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');
@@ -1188,7 +1186,7 @@ namespace Ralnomex.Pdf
 			return Lock(() =>
 			{
 				ushort buffer = default;
-				var bytesCount = fpdf_attachment.FPDFAttachmentGetStringValue(attachment, key, ref buffer, (uint)0);
+				var bytesCount = fpdf_attachment.FPDFAttachmentGetStringValue(attachment, key, ref buffer, 0);
 				var buf = new ushort[bytesCount / 2];
 				bytesCount = fpdf_attachment.FPDFAttachmentGetStringValue(attachment, key, ref buf[0], bytesCount);
 				return Encoding.Unicode.GetString(UshortArrayToByteArray(buf)).TrimEnd('\0');

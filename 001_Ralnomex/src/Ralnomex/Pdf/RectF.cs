@@ -36,12 +36,7 @@ namespace Ralnomex.Pdf {
 
     public override readonly bool Equals(object obj)
     {
-      if (obj is RectF)
-      {
-        var rectF = (RectF)obj;
-        return Equals(rectF);
-      }
-      return false;
+      return obj is RectF rectF && Equals(rectF);
     }
 
     /// <summary>

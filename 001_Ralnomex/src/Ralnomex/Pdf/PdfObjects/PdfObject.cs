@@ -50,8 +50,7 @@ namespace Ralnomex.Pdf.PdfObjects
         }
 
         _matrix = value;
-        var v = _matrix.Value;
-        using (var matrix = v.ToFS_MATRIX_())
+        using (var matrix = value.ToFS_MATRIX_())
         {
           Pdfium.FPDFPageObj_SetMatrix(Handle, matrix);
         }
